@@ -98,6 +98,18 @@ public sealed class AlertSetupControl : UserControl, IAnalysisHost
 
     #endregion
 
+    public AlertSetupControl(HostContext host, AnalysisService analysisService, M4.modulusfe.platform.Service adapterService)
+    {
+        InitializeComponent();
+        this.host = host;
+        this.analysisService = analysisService;
+        this.adapterService = adapterService;
+        alert_data_pcr.AlertRaised += alertName => OnLongSignal(this.SymbolBox.Text, alertName);
+        alert_data_onb.AlertRaised += alertName => OnShortSignal(this.SymbolBox.Text, alertName);
+        alert_data_tn.AlertRaised += alertName => OnCloseLongSignal(this.SymbolBox.Text, alertName);
+        alert_data_auto.AlertRaised += alertName => OnCloseShortSignal(this.SymbolBox.Text, alertName);
+    }
+
     protected override void Dispose(bool disposing)
     {
         if (disposing && components != null)
@@ -943,7 +955,7 @@ public sealed class AlertSetupControl : UserControl, IAnalysisHost
 
     private void ResetButton_Click(object sender, EventArgs e)
     {
-        host.RunCommand(StringTable.Get(1932576488), StringTable.Get(1932576429));
+        host.ShowHelp(StringTable.Get(1932576488), StringTable.Get(1932576429));
     }
 
     private void AlertSetupControl_Resize(object sender, EventArgs e)
@@ -1661,6 +1673,7 @@ public sealed class AlertSetupControl : UserControl, IAnalysisHost
         }
 
         startTime = DateTime.Now;
+        ResultsList.Items.Add(new ListViewItem(new string[] { startTime.ToString(english_culture), message }));
     }
 
     private void PlaceOrder(OrdersView.OrderEnums.PositionSide side)
@@ -1685,7 +1698,7 @@ public sealed class AlertSetupControl : UserControl, IAnalysisHost
             return;
         }
 
-        order.Id = orders.GenerateRandomId();
+        order.OrderId = orders.GenerateRandomId();
         order.Side = side;
         // Convert.ToInt32 throws if the count text is not numeric. OnLongSignal and the other
         // signal handlers swallow that exception, so no order is added.
@@ -1742,7 +1755,7 @@ public sealed class AlertSetupControl : UserControl, IAnalysisHost
         // The expiry is stamped with the local time at the moment the order is placed.
         order.ExpiresAt = DateTime.Now;
         order.Status = OrdersView.OrderEnums.OrderStatus.Pending;
-        orders.AddOrUpdateOrder(order.Id, order.Status, order.Account, order.ExpiresAt, order.Side, order.Quantity, orders.GetPositionValue(order.Account), order.Kind, order.TimeInForce, order.Price);
+        orders.AddOrUpdateOrder(order.OrderId, order.Status, order.Account, order.ExpiresAt, order.Side, order.Quantity, orders.GetPositionValue(order.Account), order.Kind, order.TimeInForce, order.Price);
     }
 
     #endregion
@@ -1798,7 +1811,7 @@ public sealed class AlertSetupControl : UserControl, IAnalysisHost
         if (this.PeriodicityCombo.SelectedIndex != -1 && this.PeriodicityCombo.Items[this.PeriodicityCombo.SelectedIndex].Tag is HistoryPeriodicity)
         {
             HistoryPeriodicity periodicity = (HistoryPeriodicity)this.PeriodicityCombo.Items[this.PeriodicityCombo.SelectedIndex].Tag;
-            request.Periodicity = EnumDescriptions.GetPeriodicity(periodicity);
+            request.Periodicity = EnumDescriptions.ToBarPeriod(periodicity);
             request.Interval = EnumDescriptions.GetInterval(periodicity);
         }
 

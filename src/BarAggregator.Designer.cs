@@ -35,9 +35,9 @@ public partial class BarAggregator : UserControl
 			object[] args = new object[6];
 			args[0] = Time;
 			args[1] = Open;
-			args[2] = High;
+			args[2] = Close;
 			args[3] = Low;
-			args[4] = Close;
+			args[4] = High;
 			args[5] = Volume;
             return string.Format(format, args);
 		}
@@ -119,7 +119,7 @@ public partial class BarAggregator : UserControl
 		this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
 	}
 
-	private static void AppendLog(string text, string fileName)
+	internal static void AppendLog(string text, string fileName)
 	{
 		try
 		{
@@ -246,7 +246,7 @@ public partial class BarAggregator : UserControl
 			bool flag = !(series[i].Symbol == symbol) || series[i].Source == null;
 			if(!flag)
 			{
-				flag = (!(series[i].Source.GetHandle() == host.GetHandle()));
+				flag = (!(series[i].Source.GetNativeHandle() == host.GetNativeHandle()));
 				if(!flag)
 				{
 					series.RemoveAt(i);

@@ -131,7 +131,7 @@ public sealed partial class OrderDialog : NForm
 
 	public OrderInfo BuildOrder()
 	{
-		this.order.Symbol = DyUtil.NormalizeSymbol(this.txtSymbol.Text);
+		this.order.Symbol = AppHelper.ToMomsSymbol(this.txtSymbol.Text);
 		this.order.Price = this.numPrice.Value;
 		// The cast drops any fractional quantity, for example 2.7 becomes 2.
 		this.order.Quantity = (int)this.numQty.Value;
@@ -257,7 +257,7 @@ public sealed partial class OrderDialog : NForm
                 // The side is inverted on purpose here: a buy dialog shows the Ask price and a
                 // sell dialog shows the Bid, while BuildOrder maps rbBuy to Bid.
                 var buySell = !isBuy ? BuySell.Bid : BuySell.Ask;
-                this.numPrice.Value = Convert.ToDecimal(DyUtil.GetPrice(this.txtSymbol.Text.Trim(), buySell));
+                this.numPrice.Value = Convert.ToDecimal(AppHelper.GetPrice(this.txtSymbol.Text.Trim(), buySell));
 			}
 		}
 		catch (Exception ee)

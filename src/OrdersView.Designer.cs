@@ -129,13 +129,13 @@ public sealed partial class OrdersView : UserControl, IOrdersView
             }
 
             watch.Stop();
-            AppHelper.WriteLog(DateTime.Now.ToString() + StringTable.Get(1932583692) + watch.ElapsedMilliseconds + StringTable.Get(1932583719), StringTable.Get(1932585330));
+            BarAggregator.AppendLog(DateTime.Now.ToString() + StringTable.Get(1932583692) + watch.ElapsedMilliseconds + StringTable.Get(1932583719), StringTable.Get(1932585330));
 
             watch.Reset();
             watch.Start();
             function_AutoPopulate_Everything_onTimer();
             watch.Stop();
-            AppHelper.WriteLog(DateTime.Now.ToString() + StringTable.Get(1932583727) + watch.ElapsedMilliseconds + StringTable.Get(1932583719), StringTable.Get(1932585330));
+            BarAggregator.AppendLog(DateTime.Now.ToString() + StringTable.Get(1932583727) + watch.ElapsedMilliseconds + StringTable.Get(1932583719), StringTable.Get(1932585330));
         }
         catch (Exception)
         {
@@ -514,6 +514,7 @@ public sealed partial class OrdersView : UserControl, IOrdersView
 
     private void WriteError(string format, object[] args)
     {
+        MessageBox.Show(string.Format(format, args), string.Empty, MessageBoxButtons.OK, MessageBoxIcon.Hand);
     }
 
     void IOrdersView.LogInfo(string format, object[] args)
@@ -791,7 +792,7 @@ public sealed partial class OrdersView : UserControl, IOrdersView
 
             OrdersGrid.SelectedRows[0].Cells[StringTable.Get(1932582974)].Value.ToString();
 
-            using (OrderModifyForm form = new OrderModifyForm())
+            using (OrderDialog form = new OrderDialog())
             {
                 form.SetSymbol(Convert.ToString(OrdersGrid.SelectedRows[0].Cells["Symbol"].Value));
                 form.SetMaxQuantity(Convert.ToDecimal(OrdersGrid.SelectedRows[0].Cells[StringTable.Get(1932583089)].Value));
@@ -1166,6 +1167,7 @@ public sealed partial class OrdersView : UserControl, IOrdersView
             this.changeOrderToolStripMenuItem});
         this.GridContextMenu.Name = StringTable.Get(1932583335);
         this.GridContextMenu.Size = new System.Drawing.Size(123, 114);
+        this.GridContextMenu.Opening += new System.ComponentModel.CancelEventHandler(this.contextMenuStripOrders_Opening);
         // 
         // selectSymbolMenuItem
         // 

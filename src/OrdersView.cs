@@ -41,6 +41,32 @@ public sealed partial class OrdersView : UserControl, IOrdersView
         public DateTime OpenedAt;
         public DateTime ExpiresAt;
         public OrderEnums.OrderStatus Status;
+
+        public enum StopKind
+        {
+            Market,
+            Limit,
+            Stop,
+            StopLimit,
+        }
+
+        public enum OrderKind
+        {
+            Day,
+            GoodTillCancel,
+            GoodTillDate,
+            ImmediateOrCancel,
+        }
+
+        public static string ToText(StopKind kind)
+        {
+            return kind.ToString();
+        }
+
+        public static string ToText(OrderKind kind)
+        {
+            return kind.ToString();
+        }
     }
 
     public sealed partial class OrderEnums
@@ -58,6 +84,46 @@ public sealed partial class OrdersView : UserControl, IOrdersView
             /// status message when adding a row.
             /// </summary>
             Unknown = 3,
+        }
+
+        public enum OrderStatus
+        {
+            Unknown,
+            Pending,
+            Filled,
+            Canceled,
+            Closed,
+            Expired,
+            Rejected,
+        }
+
+        public static string ToText(MOMS.Comm.Common.BuySell side)
+        {
+            return side == MOMS.Comm.Common.BuySell.Bid ? StringTable.Get(1932584659) : StringTable.Get(1932590822);
+        }
+
+        public static string ToText(PositionSide side)
+        {
+            switch (side)
+            {
+                case PositionSide.LongSide:
+                    return StringTable.Get(1932584659);
+                case PositionSide.ShortSide:
+                    return StringTable.Get(1932590822);
+                default:
+                    return side.ToString();
+            }
+        }
+
+        public static string ToText(OrderStatus status)
+        {
+            return status.ToString();
+        }
+
+        /// <summary>The status of that member name; Unknown for any other text, numbers included.</summary>
+        public static OrderStatus ParseStatus(string text)
+        {
+            return Enum.IsDefined(typeof(OrderStatus), text) ? (OrderStatus)Enum.Parse(typeof(OrderStatus), text) : OrderStatus.Unknown;
         }
     }
 }

@@ -55,6 +55,10 @@ public sealed partial class JulianDateConverter : UserControl, IAnalysisHost
         TSBackTest = new TradeScriptLib.Backtest();
         this.analysisService = analysisService;
         this.hostContext = hostContext;
+        scriptOutput.ErrorMsg += TSOutput_ErrorMsg;
+        TSBackTest.ErrorMsg += TSBackTest_ErrorMsg;
+        scriptTextBox.Enter += scriptTextBox_Enter;
+        barCountTextBox.Enter += barCountTextBox_Enter;
     }
     #endregion
 
@@ -119,9 +123,9 @@ public sealed partial class JulianDateConverter : UserControl, IAnalysisHost
         textBox.SelectAll();
     }
 
-    public System.IntPtr GetWindowHandle() { return (System.IntPtr)0; }
-    public void AppendRecord2(string bstrOutput, BarAggregator.BarPeriod period, int nLine, BarAggregator.Bar bar, bool bDataDirty) { }
-    public void AppendRecordAt(string bstrOutputName, DateTime DataTime, double dValue, long lRecord) { }
+    public System.IntPtr GetNativeHandle() { return (System.IntPtr)0; }
+    public void ReceiveBarData(string bstrOutput, BarAggregator.BarPeriod period, int nLine, BarAggregator.Bar bar, bool bDataDirty) { }
+    public void ReceiveTickData(string bstrOutputName, DateTime DataTime, double dValue, long lRecord) { }
 
     #region TSOutput error
     /// <summary>
@@ -358,7 +362,7 @@ public sealed partial class JulianDateConverter : UserControl, IAnalysisHost
             {
                 HistoryPeriodicity period = (HistoryPeriodicity)periodicityCombo.Items[periodicityCombo.SelectedIndex].Tag;
                 barPeriod = EnumDescriptions.ToBarPeriod(period);
-                iLength = EnumDescriptions.ToPeriodLength(period);
+                iLength = EnumDescriptions.GetInterval(period);
             }
         }
 
@@ -368,13 +372,13 @@ public sealed partial class JulianDateConverter : UserControl, IAnalysisHost
 
         AnalysisRequest request = new AnalysisRequest
         {
-            Period = barPeriod,
+            Periodicity = barPeriod,
             Symbol = this.symbolTextBox.Text,
-            PeriodLength = iLength,
-            CalcLength = Convert.ToInt32(this.barCountTextBox.Text),
+            Interval = iLength,
+            BarCount = Convert.ToInt32(this.barCountTextBox.Text),
         };
 
-        analysisService.Run(request, tradeSession => FinalLoadIndicator(tradeSession, request.Symbol));
+        analysisService.RequestSession(request, tradeSession => FinalLoadIndicator(tradeSession, request.Symbol));
     }
     #endregion
 
@@ -735,7 +739,7 @@ public sealed partial class JulianDateConverter : UserControl, IAnalysisHost
     }
     #endregion
 
-    public void SetCurrentDate(DateTime OutputTime)
+    public void ReceiveTime(DateTime OutputTime)
     {
     }
 
