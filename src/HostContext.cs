@@ -81,6 +81,7 @@ public sealed class HostContext : NForm
             analysisService.Aggregator.RaiseDueSamples(DateTime.Now);
         };
         clock.Start();
+        Disposed += delegate { clock.Dispose(); };
         FormClosed += delegate { M4.Properties.Settings.Default.Save(); };
     }
 

@@ -58,7 +58,8 @@ internal static class Ui
             if (text != null)
             {
                 Button[] buttons = (Button[])form.GetType().GetField("buttons", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form);
-                Button button = buttons.FirstOrDefault(b => b != null && b.DialogResult == Answer);
+                // Mono's message box buttons carry no DialogResult of their own: find one by its text.
+                Button button = buttons.FirstOrDefault(b => b != null && b.Text == Answer.ToString());
                 if (button == null)
                     continue;
                 seen.Add(form);
@@ -68,7 +69,9 @@ internal static class Ui
             else if (OnDialog != null)
             {
                 seen.Add(form);
-                OnDialog(form);
+                Action<Form> handler = OnDialog;
+                // Posted, so that the watcher's next tick can answer a box that the handler opens.
+                form.BeginInvoke(new Action(() => handler(form)));
             }
         }
     }
