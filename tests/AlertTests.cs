@@ -5,6 +5,7 @@ using System.Reflection;
 using System.Windows.Forms;
 using M4.modulusfe.platform;
 using Xunit;
+using static Ui;
 using static HostContext;
 using Page = AlertSetupControl;
 
@@ -14,20 +15,18 @@ public class AlertTests
     const string StartText = "1932576352", Prefix = "1932576564";
     static readonly string SignalFile = Application.StartupPath + Path.DirectorySeparatorChar + "1932574883";
 
-    static T F<T>(object o, string name) => (T)o.GetType().GetField(name, All).GetValue(o);
-    static object Call(object o, string name, params object[] args) => o.GetType().GetMethod(name, All).Invoke(o, args);
-    static Control C(Page p, string name) => F<Control>(p, name);
-    static void Click(Page p, string name) => F<Button>(p, name).PerformClick();
-    static ComboBox Setups(Page p) => F<ComboBox>(p, "SavedSetupCombo");
-    static ListView Results(Page p) => F<ListView>(p, "ResultsList");
-    static bool Polling(Page p) => F<Timer>(p, "PollTimer").Enabled;
+    static Control C(Page p, string name) => Field<Control>(p, name);
+    static void Click(Page p, string name) => Field<Button>(p, name).PerformClick();
+    static ComboBox Setups(Page p) => Field<ComboBox>(p, "SavedSetupCombo");
+    static ListView Results(Page p) => Field<ListView>(p, "ResultsList");
+    static bool Polling(Page p) => Field<Timer>(p, "PollTimer").Enabled;
     static string Get(string name) => new Service().GetUserData(UserDataNamespace, UserDataSection, UserDataGroup, Prefix + name);
     static void Put(string name, string data) => new Service().SetUserData(UserDataNamespace, UserDataSection, UserDataGroup, Prefix + name, data);
     static int Listed(Page p, string name) => Setups(p).FindStringExact(name);
     static void Pick(Page p, string name) => Setups(p).SelectedIndex = Listed(p, name);
     static void Fill(Page p, string name, string script) => Set(p, "ProfileNameBox", name, "SymbolBox", "EURUSD", "BarCountBox", "60", "FirstScriptBox", script);
     static DataGridViewRow[] Pending(HostContext host) =>
-        F<DataGridView>(host.GetOrdersView(), "OrdersGrid").Rows.Cast<DataGridViewRow>().Where(r => "Pending".Equals(r.Cells[1].Value)).ToArray();
+        Field<DataGridView>(host.GetOrdersView(), "OrdersGrid").Rows.Cast<DataGridViewRow>().Where(r => "Pending".Equals(r.Cells[1].Value)).ToArray();
 
     // Name/value pairs of controls: Text (string), Checked (bool), Value (decimal) or SelectedIndex (int).
     static void Set(Page p, params object[] pairs)
@@ -124,24 +123,24 @@ public class AlertTests
     {
         OnPage((host, p) =>
         {
-            BarAggregator bars = F<AnalysisService>(p, "analysisService").Aggregator;
-            TradeScriptLib.Alert first = F<TradeScriptLib.Alert>(p, "alert_data_pcr");
+            BarAggregator bars = Field<AnalysisService>(p, "analysisService").Aggregator;
+            TradeScriptLib.Alert first = Field<TradeScriptLib.Alert>(p, "alert_data_pcr");
             Fill(p, "run", "CLOSE > 0");
             Set(p, "SecondScriptBox", "CLOSE >");
             Ui.Answer = DialogResult.No;
             Click(p, "StartButton");
             Assert.StartsWith("1932575247", Ui.Messages.Single());
-            Assert.Equal(1, F<TabControl>(p, "ScriptTabs").SelectedIndex);
+            Assert.Equal(1, Field<TabControl>(p, "ScriptTabs").SelectedIndex);
             Assert.Equal(StartText, C(p, "StartButton").Text);
 
             Set(p, "SecondScriptBox", "");
             Click(p, "StartButton");
             Assert.Equal("1932576466", C(p, "StartButton").Text);
             Assert.True(Ui.Pump(() => Polling(p)));
-            TradeSession session = F<TradeSession>(p, "session");
+            TradeSession session = Field<TradeSession>(p, "session");
             Assert.Equal(new object[] { 60, 60, "CLOSE > 0", 500, 1, true }, new object[] { session.GetBars().Length, first.RecordCount, first.AlertScript,
-                F<Timer>(p, "PollTimer").Interval, session.ReferenceCount, bars.HasSeries("EURUSD") });
-            Assert.True(Ui.Pump(() => F<bool>(p, "m_bSendLong"), 2000));
+                Field<Timer>(p, "PollTimer").Interval, session.ReferenceCount, bars.HasSeries("EURUSD") });
+            Assert.True(Ui.Pump(() => Field<bool>(p, "m_bSendLong"), 2000));
 
             Click(p, "StartButton");
             Assert.Equal(StartText, C(p, "StartButton").Text);
@@ -149,7 +148,7 @@ public class AlertTests
 
             Click(p, "StartButton");
             Assert.True(Polling(p));
-            Assert.Same(session, F<TradeSession>(p, "session"));
+            Assert.Same(session, Field<TradeSession>(p, "session"));
             Assert.Equal(2, session.ReferenceCount);
         });
     }
@@ -251,7 +250,7 @@ public class AlertTests
         {
             string status = Ui.Status(host);
             string[] names = { "m_bSendLong", "m_bSendShort", "m_bSendCloseLong", "m_bSendCloseShort" };
-            Func<string> latches = () => string.Concat(names.Select(n => F<bool>(p, n) ? "1" : "0"));
+            Func<string> latches = () => string.Concat(names.Select(n => Field<bool>(p, n) ? "1" : "0"));
             // Each step: the latches before, the signal, the latches after (a repeated signal changes nothing).
             foreach (string[] step in new[] { new[] { "0111", "OnLongSignal", "1001" }, new[] { "1101", "OnLongSignal", "1101" },
                 new[] { "1101", "OnCloseLongSignal", "0011" }, new[] { "0011", "OnShortSignal", "0110" }, new[] { "0110", "OnCloseShortSignal", "0011" } })
@@ -281,7 +280,7 @@ public class AlertTests
             Assert.Single(Pending(host));
             Assert.Single(Results(p).Items);
 
-            AxSTOCKCHARTXLib.AxStockChartX chart = F<TradeSession>(p, "session").Data;
+            AxSTOCKCHARTXLib.AxStockChartX chart = Field<TradeSession>(p, "session").Data;
             double next = chart.GetJDate("EURUSD1932575176", chart.RecordCount) + 1;
             foreach (string series in new[] { "1932575199", "1932575203", "1932575223", "1932575176", "1932575224" })
                 chart.AppendValue("EURUSD" + series, next, 1);

@@ -8,21 +8,10 @@ using System.Threading;
 using System.Windows.Forms;
 using AxSTOCKCHARTXLib;
 using Xunit;
+using static Ui;
 
 public class BacktestTests
 {
-    const BindingFlags Any = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
-
-    static T F<T>(object o, string name)
-    {
-        return (T)o.GetType().GetField(name, Any).GetValue(o);
-    }
-
-    static object Call(object o, string name, params object[] args)
-    {
-        return o.GetType().GetMethod(name, Any).Invoke(o, args);
-    }
-
     static JulianDateConverter Page(HostContext host)
     {
         JulianDateConverter page = host.DockManager.DocumentManager.Documents.Select(d => d.Client).OfType<JulianDateConverter>().Single();
@@ -32,22 +21,22 @@ public class BacktestTests
 
     static void Fill(JulianDateConverter page, string symbol, string bars, string first, string third)
     {
-        F<TextBox>(page, "symbolTextBox").Text = symbol;
-        F<TextBox>(page, "barCountTextBox").Text = bars;
-        F<TextBox>(page, "scriptTextBox").Text = first;
-        F<TextBox>(page, "exitRuleTextBox").Text = third;
+        Field<TextBox>(page, "symbolTextBox").Text = symbol;
+        Field<TextBox>(page, "barCountTextBox").Text = bars;
+        Field<TextBox>(page, "scriptTextBox").Text = first;
+        Field<TextBox>(page, "exitRuleTextBox").Text = third;
     }
 
     static bool Unlocked(JulianDateConverter page)
     {
-        Button run = F<Button>(page, "runButton");
-        return run.Enabled && run.Text == "提交" && F<Control>(page, "inputGroup").Enabled && F<Control>(page, "ruleTabs").Enabled;
+        Button run = Field<Button>(page, "runButton");
+        return run.Enabled && run.Text == "提交" && Field<Control>(page, "inputGroup").Enabled && Field<Control>(page, "ruleTabs").Enabled;
     }
 
     // The line before ###GRAPH### keeps the "\r" of its "\r\n" (DrawGraph cuts one character before the marker).
     static string[] Items(JulianDateConverter page)
     {
-        return F<ListView>(page, "resultsList").Items.Cast<ListViewItem>().Select(i => i.Text.TrimEnd('\r')).ToArray();
+        return Field<ListView>(page, "resultsList").Items.Cast<ListViewItem>().Select(i => i.Text.TrimEnd('\r')).ToArray();
     }
 
     static string[] Marks(AxStockChartX chart)
@@ -64,7 +53,7 @@ public class BacktestTests
             {
                 JulianDateConverter page = Page(host);
                 Fill(page, "EURUSD", "50", "CLOSE > OPEN", "CLOSE < OPEN");
-                F<Button>(page, "runButton").PerformClick();
+                Field<Button>(page, "runButton").PerformClick();
                 Assert.False(Unlocked(page));
                 Assert.True(Ui.Pump(() => Items(page).Length > 0));
 
@@ -72,7 +61,7 @@ public class BacktestTests
                 Assert.Empty(Ui.Messages);
                 Assert.Equal(5, host.DockManager.DocumentManager.Documents.Length);
                 AxStockChartX chart = (AxStockChartX)host.DockManager.DocumentManager.Documents[4].Client;
-                TradeSession session = F<TradeSession>(page, "session");
+                TradeSession session = Field<TradeSession>(page, "session");
                 Assert.Same(session.StockChart, chart);
                 Assert.Equal("EURUSD", chart.Symbol);
                 var panels = new Dictionary<string, int>
@@ -102,7 +91,7 @@ public class BacktestTests
                     Assert.Equal(chart.GetValue(open ? "EURUSD最高价" : "EURUSD最低价", mark.Record), mark.Value);
                 }
 
-                F<Button>(page, "aboutButton").PerformClick();
+                Field<Button>(page, "aboutButton").PerformClick();
                 Assert.Equal(new[] { "1932576429" }, Ui.Messages);
             }
         });
@@ -116,18 +105,18 @@ public class BacktestTests
             using (HostContext host = Ui.NewHost())
             {
                 JulianDateConverter page = Page(host);
-                IList sessions = F<IList>(F<AnalysisService>(page, "analysisService"), "sessions");
+                IList sessions = Field<IList>(Field<AnalysisService>(page, "analysisService"), "sessions");
                 Fill(page, "   ", "50", "CLOSE > OPEN", "");
-                F<Button>(page, "runButton").PerformClick();
+                Field<Button>(page, "runButton").PerformClick();
                 Fill(page, "EURUSD", "abc", "CLOSE > OPEN", "");
-                F<Button>(page, "runButton").PerformClick();
+                Field<Button>(page, "runButton").PerformClick();
                 Ui.Answer = DialogResult.No;
                 Fill(page, "EURUSD", "50", "CLOSE > OPEN", "CLOSE >");
-                F<Button>(page, "runButton").PerformClick();
+                Field<Button>(page, "runButton").PerformClick();
                 Application.DoEvents();
 
                 Assert.Equal(new[] { "请输入品种", "推算长度有错误", "副图2公式中有错误第1行无法识别: CLOSE >,是否显示帮助信息?" }, Ui.Messages);
-                Assert.Equal(2, F<TabControl>(page, "ruleTabs").SelectedIndex);
+                Assert.Equal(2, Field<TabControl>(page, "ruleTabs").SelectedIndex);
                 Assert.Empty(sessions);
                 Assert.Equal(4, host.DockManager.DocumentManager.Documents.Length);
                 Assert.True(Unlocked(page));
@@ -214,10 +203,10 @@ public class BacktestTests
             {
                 Ui.Answer = DialogResult.No;
                 Call(page, "EnableControls", false);
-                F<TradeScriptLib.ScriptOutput>(page, "scriptOutput").GetScriptOutput("CLOSE >");
+                Field<TradeScriptLib.ScriptOutput>(page, "scriptOutput").GetScriptOutput("CLOSE >");
                 Assert.True(Unlocked(page));
                 Call(page, "EnableControls", false);
-                F<TradeScriptLib.Backtest>(page, "TSBackTest").Backtest("", "", "OPEN", "", 0);
+                Field<TradeScriptLib.Backtest>(page, "TSBackTest").Backtest("", "", "OPEN", "", 0);
                 Assert.True(Unlocked(page));
                 Assert.Equal(new[]
                 {

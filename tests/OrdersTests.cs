@@ -10,6 +10,7 @@ using MOMS.Comm.Common;
 using MOMS.OMS.Presenters;
 using M4.Properties;
 using Xunit;
+using static Ui;
 using E = OrdersView.OrderEnums;
 using R = OrdersView.OrderRequest;
 
@@ -20,7 +21,6 @@ public class OrdersTests
 
     static OrdersTests() { Ui.Run(() => { }); } // starts the server stand-in
 
-    static T F<T>(object o, string name) => (T)o.GetType().GetField(name, Private).GetValue(o);
     static string Send(string q) => new RequestSender().Send(q);
     static string Place(string sym, int side, int qty, int ticket, string more = "") =>
         Send("place?trader=demo1&symbol=" + sym + "&side=" + side + "&qty=" + qty + "&ticket=" + ticket + "&type=3" + more);
@@ -37,7 +37,7 @@ public class OrdersTests
     static double Num(object v) => Convert.ToDouble(v);
     static object[] Cells(DataGridViewRow r, params int[] i) => i.Select(c => r.Cells[c].Value).ToArray();
     static DataGridViewRow Row(DataGridView g, object no) => g.Rows.Cast<DataGridViewRow>().FirstOrDefault(r => Convert.ToString(r.Cells[0].Value) == no.ToString());
-    static void Click(OrdersView view, string item) => F<ToolStripMenuItem>(view, item).PerformClick();
+    static void Click(OrdersView view, string item) => Field<ToolStripMenuItem>(view, item).PerformClick();
 
     static DataGridViewRow Select(OrdersView view, DataGridView grid, int no)
     {
@@ -52,7 +52,7 @@ public class OrdersTests
         using (HostContext host = Ui.NewHost())
         {
             Ui.ShowDocument(host.GetOrdersView());
-            body(host, host.GetOrdersView(), F<DataGridView>(host.GetOrdersView(), "OrdersGrid"));
+            body(host, host.GetOrdersView(), Field<DataGridView>(host.GetOrdersView(), "OrdersGrid"));
         }
     });
 
@@ -63,14 +63,6 @@ public class OrdersTests
         try { InView((host, view, grid) => body(host, view, grid, no)); }
         finally { Place(sym, 1 - side, 100000, no); }
     }
-
-    // the next dialog is closed whatever happens; a failure is added to Ui.Messages
-    static void OnDialog(Action<Form> body) => Ui.OnDialog = f =>
-    {
-        try { body(f); }
-        catch (Exception e) { Ui.Messages.Add(e.ToString()); }
-        finally { if (f.DialogResult == DialogResult.None) f.DialogResult = DialogResult.Cancel; }
-    };
 
     [Fact]
     public void LoadingShowsTheServersOrdersByProfitOrItsMessage()
@@ -116,8 +108,8 @@ public class OrdersTests
         try { WithOrder("USDJPY", 1, 1, (host, view, grid, no) =>
         {
             Select(view, grid, no);
-            F<ContextMenuStrip>(view, "GridContextMenu").Show(grid, new Point(5, 5));
-            F<ContextMenuStrip>(view, "GridContextMenu").Close();
+            Field<ContextMenuStrip>(view, "GridContextMenu").Show(grid, new Point(5, 5));
+            Field<ContextMenuStrip>(view, "GridContextMenu").Close();
             Assert.Equal(new[] { "Do you want to Edit the Order \"" + no + "\" for Order ID USD/JPY?" }, Ui.Messages);
             Click(view, "selectSymbolMenuItem");
             Assert.Equal(new[] { "USD/JPY", "USD/JPY" }, new[] { Settings.Default.Symbol, Ui.Status(host) });
@@ -133,23 +125,23 @@ public class OrdersTests
             DataGridViewRow row = Select(view, grid, no);
             decimal ask = Convert.ToDecimal(AppHelper.GetPrice("GBPUSD", BuySell.Ask));
             var seen = new List<object>();
-            OnDialog(f =>
+            Ui.OnDialog = f =>
             {
-                NumericUpDown price = F<NumericUpDown>(f, "numPrice"), qty = F<NumericUpDown>(f, "numQty");
-                Action ok = F<Button>(f, "btnOK").PerformClick;
-                seen.AddRange(new object[] { F<TextBox>(f, "txtSymbol").Text, F<RadioButton>(f, "rbBuy").Checked, price.Value, qty.Value });
+                NumericUpDown price = Field<NumericUpDown>(f, "numPrice"), qty = Field<NumericUpDown>(f, "numQty");
+                Action ok = Field<Button>(f, "btnOK").PerformClick;
+                seen.AddRange(new object[] { Field<TextBox>(f, "txtSymbol").Text, Field<RadioButton>(f, "rbBuy").Checked, price.Value, qty.Value });
                 qty.Value = 0; ok(); seen.Add(f.DialogResult);
                 qty.Value = 2; price.Value = 0; ok(); seen.Add(f.DialogResult);
                 seen.Add(Ui.Pump(() => price.Value == ask, 3000)); // the dialog's own refresh
                 ok();
-            });
+            };
             typeof(DataGridView).GetMethod("OnCellDoubleClick", Private).Invoke(grid, new object[] { new DataGridViewCellEventArgs(4, row.Index) });
             Assert.Equal(new object[] { "GBP/USD", true, Convert.ToDecimal(Num(row.Cells[7].Value)), 3m, DialogResult.None, DialogResult.None, true }, seen);
             Assert.Equal(new[] { "Order qty range error!", new OrderInfo { Symbol = "GBPUSD" }.Validate(), "OK " + no }, Ui.Messages);
             Assert.Equal(5, Num(Row(grid, no).Cells[6].Value));
             Ui.Messages.Clear();
             Ui.StopServer();
-            OnDialog(f => Ui.Messages.Add("a dialog"));
+            Ui.OnDialog = f => Ui.Messages.Add("a dialog");
             try { Click(view, "updateOrderToolStripMenuItem"); }
             finally { Ui.RestartServer(); }
             Assert.Equal(new[] { "1932590807" }, Ui.Messages);
@@ -164,12 +156,12 @@ public class OrdersTests
             Select(view, grid, no);
             decimal bid = Convert.ToDecimal(Quote("GBPUSD", 2));
             var seen = new List<object>();
-            OnDialog(f =>
+            Ui.OnDialog = f =>
             {
-                seen.AddRange(new object[] { F<RadioButton>(f, "rbSell").Checked, F<NumericUpDown>(f, "numQty").Value, Ui.Pump(() => F<NumericUpDown>(f, "numPrice").Value == bid, 3000) });
-                F<NumericUpDown>(f, "numQty").Value = 2;
-                F<Button>(f, "btnOK").PerformClick();
-            });
+                seen.AddRange(new object[] { Field<RadioButton>(f, "rbSell").Checked, Field<NumericUpDown>(f, "numQty").Value, Ui.Pump(() => Field<NumericUpDown>(f, "numPrice").Value == bid, 3000) });
+                Field<NumericUpDown>(f, "numQty").Value = 2;
+                Field<Button>(f, "btnOK").PerformClick();
+            };
             Click(view, "soldOrderToolStripMenuItem");
             Assert.Equal(new object[] { true, 5m, true }, seen);
             Assert.Equal(3, Num(Row(grid, no).Cells[6].Value));
@@ -234,7 +226,7 @@ public class OrdersTests
     {
         InView((host, view, grid) =>
         {
-            F<OrdersPresenter>(view, "_ordersPresenter").PlaceOrder(new OrderInfo { Symbol = "EURUSD", Price = 1, Quantity = 1, OrderTypeReal = TradeType.Fx5Trading, TicketId = 987654 });
+            Field<OrdersPresenter>(view, "_ordersPresenter").PlaceOrder(new OrderInfo { Symbol = "EURUSD", Price = 1, Quantity = 1, OrderTypeReal = TradeType.Fx5Trading, TicketId = 987654 });
             Assert.Equal(new[] { "unknown ticket 987654" }, Ui.Messages);
         });
     }

@@ -6,16 +6,10 @@ using System.Reflection;
 using System.Windows.Forms;
 using M4.Properties;
 using Xunit;
+using static Ui;
 
 public class SettingsTests
 {
-    private const BindingFlags Any = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
-
-    private static T Field<T>(object o, string name)
-    {
-        return (T)o.GetType().GetField(name, Any).GetValue(o);
-    }
-
     private static string SymbolFile(params string[] lines)
     {
         string path = Path.GetTempFileName();
@@ -42,35 +36,6 @@ public class SettingsTests
         }
     }
 
-    private static Exception dialogError;
-
-    /// <summary>Hands the next dialog to the steps; a failing step is kept and the dialog closed, so no test hangs.</summary>
-    private static void OnDialog(Action<Form> steps)
-    {
-        dialogError = null;
-        // Posted, so that the steps run outside the harness's timer tick and the message boxes
-        // they open are answered.
-        Ui.OnDialog = form => form.BeginInvoke((Action)(() =>
-        {
-            try
-            {
-                steps(form);
-            }
-            catch (Exception e)
-            {
-                dialogError = e;
-            }
-            if (form.Visible)
-                form.Close();
-        }));
-    }
-
-    private static void ThrowDialogError()
-    {
-        if (dialogError != null)
-            throw dialogError;
-    }
-
     private static void Click(Form form, string button)
     {
         Field<Button>(form, button).PerformClick();
@@ -90,7 +55,7 @@ public class SettingsTests
             {
                 UserDataListControl list = (UserDataListControl)host.DockManager.DocumentManager.Documents[3].Client;
                 DialogResult result = DialogResult.None;
-                OnDialog(form =>
+                Ui.OnDialog = form =>
                 {
                     ComboBox periodicity = Field<ComboBox>(form, "PeriodicityBox");
                     TextBox bars = Field<TextBox>(form, "BarsTextBox");
@@ -105,10 +70,9 @@ public class SettingsTests
                     Assert.Equal("50", bars.Text);
                     Click(form, "OkButton");
                     result = form.DialogResult;
-                });
+                };
                 ToolStripItem item = host.MainMenuStrip.Items.Cast<ToolStripItem>().Single(i => i.Text == "Settings...");
                 item.PerformClick();
-                ThrowDialogError();
 
                 Assert.Equal(DialogResult.OK, result);
                 Assert.Empty(Ui.Messages);
@@ -154,16 +118,15 @@ public class SettingsTests
             Settings.Default.Periodicity = "60分钟";
             UserDataListControl list = new UserDataListControl();
             string label = null, periodicity = null;
-            OnDialog(form =>
+            Ui.OnDialog = form =>
             {
                 label = Field<Label>(form, "ScanInfoLabel").Text;
                 periodicity = Field<ComboBox>(form, "PeriodicityBox").Text;
                 Click(form, "AbortButton");
-            });
+            };
             using (SettingsForm form = new SettingsForm(list))
             {
                 Assert.Equal(DialogResult.Abort, form.ShowDialog());
-                ThrowDialogError();
             }
             Assert.Equal(new[] { "EURUSD", "GBPUSD", "ABCDEFGHIJ" }, list.GetScanSymbols());
             Assert.Equal(file + Environment.NewLine + "3品种", label);
@@ -183,7 +146,7 @@ public class SettingsTests
             Settings.Default.Bars = 7;
             UserDataListControl list = new UserDataListControl();
             List<bool> stillOpen = new List<bool>();
-            OnDialog(form =>
+            Ui.OnDialog = form =>
             {
                 Field<TextBox>(form, "BarsTextBox").Text = "-1";
                 Click(form, "OkButton");
@@ -195,11 +158,10 @@ public class SettingsTests
                 Click(form, "OkButton");
                 stillOpen.Add(form.Visible);
                 Click(form, "CancelButton");
-            });
+            };
             using (SettingsForm form = new SettingsForm(list))
             {
                 Assert.Equal(DialogResult.Cancel, form.ShowDialog());
-                ThrowDialogError();
             }
             Assert.Equal(new[] { true, true, true }, stillOpen);
             Assert.Equal(new[]

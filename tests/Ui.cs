@@ -21,7 +21,7 @@ internal static class Ui
     public static readonly List<string> Messages = new List<string>();
     /// <summary>The button that the next message boxes are answered with.</summary>
     public static DialogResult Answer = DialogResult.OK;
-    /// <summary>Called once for each other modal form that opens.</summary>
+    /// <summary>Called once for each other modal form that opens; the form is closed after it.</summary>
     public static Action<Form> OnDialog;
 
     static Ui()
@@ -47,6 +47,7 @@ internal static class Ui
     }
 
     private static readonly HashSet<Form> seen = new HashSet<Form>();
+    private static Exception dialogError;
 
     private static void AnswerModalForms()
     {
@@ -71,7 +72,20 @@ internal static class Ui
                 seen.Add(form);
                 Action<Form> handler = OnDialog;
                 // Posted, so that the watcher's next tick can answer a box that the handler opens.
-                form.BeginInvoke(new Action(() => handler(form)));
+                // A failing handler is kept for Run to throw, and the form is closed either way.
+                form.BeginInvoke(new Action(() =>
+                {
+                    try
+                    {
+                        handler(form);
+                    }
+                    catch (Exception e)
+                    {
+                        dialogError = e;
+                    }
+                    if (form.Visible)
+                        form.Close();
+                }));
             }
         }
     }
@@ -85,9 +99,12 @@ internal static class Ui
             Messages.Clear();
             Answer = DialogResult.OK;
             OnDialog = null;
+            dialogError = null;
             try
             {
                 action();
+                if (dialogError != null)
+                    throw dialogError;
             }
             catch (Exception e)
             {
@@ -127,6 +144,20 @@ internal static class Ui
         TabPage page = (TabPage)client.Parent;
         ((TabControl)page.Parent).SelectedTab = page;
         Application.DoEvents();
+    }
+
+    private const BindingFlags Members = BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic;
+
+    /// <summary>A field of the program's object, private ones included.</summary>
+    public static T Field<T>(object o, string name)
+    {
+        return (T)o.GetType().GetField(name, Members).GetValue(o);
+    }
+
+    /// <summary>Calls a method of the program's object, private ones included.</summary>
+    public static object Call(object o, string name, params object[] args)
+    {
+        return o.GetType().GetMethod(name, Members).Invoke(o, args);
     }
 
     public static string Status(HostContext host)
