@@ -633,6 +633,13 @@ public sealed partial class OrdersView : UserControl, IOrdersView
         } //if (e.Button == MouseButtons.Right)
     }
 
+    private void dGridOrders_CellMouseDown(object sender, DataGridViewCellMouseEventArgs e)
+    {
+        //The menu opens before MouseUp: record the row here
+        if (e.Button == MouseButtons.Right && e.RowIndex >= 0)
+            rowIndex_toolstrip = e.RowIndex;
+    }
+
     private void contextMenuStripOrders_Opening(object sender, EventArgs e)
     {
         string selectedOrder, selectedScrip;
@@ -641,7 +648,7 @@ public sealed partial class OrdersView : UserControl, IOrdersView
         if (rowIndex_toolstrip >= OrdersGrid.Rows.Count)
             return;
 
-        //Autoselect the row using the rowIndex value obtained in the MouseUp Event
+        //Autoselect the row using the rowIndex value obtained in the CellMouseDown Event
         OrdersGrid.Rows[rowIndex_toolstrip].Selected = true;
 
         //After row has been manually selected get the required values
@@ -1037,6 +1044,7 @@ public sealed partial class OrdersView : UserControl, IOrdersView
         this.OrdersGrid.CellDoubleClick += new System.Windows.Forms.DataGridViewCellEventHandler(this.dGridOrders_CellDoubleClick);
         this.OrdersGrid.RowStateChanged += new System.Windows.Forms.DataGridViewRowStateChangedEventHandler(this.dGridOrders_RowStateChanged);
         this.OrdersGrid.MouseUp += new System.Windows.Forms.MouseEventHandler(this.dGridOrders_MouseUp);
+        this.OrdersGrid.CellMouseDown += new System.Windows.Forms.DataGridViewCellMouseEventHandler(this.dGridOrders_CellMouseDown);
         // 
         // orderIdCol
         // 

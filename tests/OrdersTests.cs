@@ -117,6 +117,34 @@ public class OrdersTests
         finally { Settings.Default.Symbol = old; }
     }
 
+    // a right-click as the toolkit handles it: the button's messages go through the grid's WndProc
+    static void RightClick(OrdersView view, DataGridView grid, int no)
+    {
+        Rectangle cell = grid.GetCellDisplayRectangle(4, Row(grid, no).Index, false);
+        foreach (int message in new[] { 0x204, 0x205 }) // WM_RBUTTONDOWN, WM_RBUTTONUP
+            typeof(Control).GetMethod("WndProc", Private).Invoke(grid, new object[] { Message.Create(grid.Handle, message, (IntPtr)2, (IntPtr)((cell.Y + 5) << 16 | (cell.X + 5))) });
+        Field<ContextMenuStrip>(view, "GridContextMenu").Close();
+    }
+
+    [Fact]
+    public void TheMenuActsOnTheRowRightClicked()
+    {
+        WithOrder("EURUSD", 0, 1, (host, view, grid, first) =>
+        {
+            int second = int.Parse(Place("EURUSD", 0, 1, 0, "&sl=1.07&tp=1.1").Split('\n')[1]);
+            try
+            {
+                view.LoadOrders("", "");
+                RightClick(view, grid, first);
+                RightClick(view, grid, second);
+                Click(view, "segregrateToolStripMenuItem");
+                Assert.Equal("Do you want to Edit the Order \"" + second + "\" for Order ID EUR/USD?", Ui.Messages[1]);
+                Assert.Equal(new[] { 1.07, 0 }, new[] { first, second }.Select(no => double.Parse(ServerOrder(no)[9], Inv)));
+            }
+            finally { Place("EURUSD", 1, 100000, second); }
+        }, "&sl=1.07&tp=1.1");
+    }
+
     [Fact]
     public void UpdateOrderDialogTradesAndKeepsBadInputOpen()
     {
