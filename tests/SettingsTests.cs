@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Configuration;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -33,6 +34,7 @@ public class SettingsTests
             s.Interval = (int)saved[2];
             s.Periodicity = (string)saved[3];
             s.ScanSymbols = (string)saved[4];
+            s.Save();
         }
     }
 
@@ -86,6 +88,13 @@ public class SettingsTests
                 Assert.Equal(5, Settings.Default.Interval);
                 Assert.Equal("MA(CLOSE,20) > MA(CLOSE,(50))", Settings.Default.Script);
                 Assert.Equal("5分钟", Settings.Default.Periodicity);
+                // Symbol as a first start loads it: at its default, not yet in the user's file
+                Settings.Default.PropertyValues.Remove("Symbol");
+                Settings.Default.PropertyValues.Add(new SettingsPropertyValue(Settings.Default.Properties["Symbol"]));
+                Settings.Default.Save(); // as the main window does when it closes; the next start reads it back
+                Settings.Default.Reload();
+                Assert.Equal(new object[] { "MA(CLOSE,20) > MA(CLOSE,(50))", 50, "5分钟", file, "EURUSD" },
+                    new object[] { Settings.Default.Script, Settings.Default.Bars, Settings.Default.Periodicity, Settings.Default.ScanSymbols, Settings.Default.Symbol });
             }
         });
         File.Delete(file);

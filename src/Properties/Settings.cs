@@ -2,7 +2,7 @@ using System.Configuration;
 
 namespace M4.Properties
 {
-    /// <summary>The application's user settings; their defaults are in app.config.</summary>
+    /// <summary>The application's user settings; their defaults are in their DefaultSettingValue attributes.</summary>
     public sealed class Settings : ApplicationSettingsBase
     {
         private static readonly Settings defaultInstance = (Settings)Synchronized(new Settings());
@@ -10,6 +10,14 @@ namespace M4.Properties
         public static Settings Default
         {
             get { return defaultInstance; }
+        }
+
+        /// <summary>Saves every setting: Mono would write one still at its default as an empty value.</summary>
+        public override void Save()
+        {
+            foreach (SettingsPropertyValue value in PropertyValues)
+                value.PropertyValue = value.PropertyValue;
+            base.Save();
         }
 
         [UserScopedSetting]
