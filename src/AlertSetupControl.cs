@@ -91,7 +91,7 @@ public sealed class AlertSetupControl : UserControl, IAnalysisHost
 
     private static DateTime last_timeLongSignal_called = DateTime.MinValue;
     private static DateTime last_timeShortSignal_called = DateTime.MinValue;
-    private static int currBarCount = 0;
+    private int currBarCount = 0;
     private static int currentAlertRecords = 0;
     private static readonly CultureInfo english_culture = new CultureInfo(StringTable.Get(1932578051));
     private static DateTime startTime = DateTime.Parse(StringTable.Get(1932576803), english_culture.DateTimeFormat);
@@ -939,7 +939,7 @@ public sealed class AlertSetupControl : UserControl, IAnalysisHost
             this.StartButton.Border.BaseColor = Color.LimeGreen;
             EnableControls(true);
             this.StartButton.Border.Update();
-            ResetAlerts();
+            ReleaseSession();
         }
         // Starting or stopping counts as a change, so switching setups afterwards prompts to save.
         modified = true;
@@ -1197,7 +1197,7 @@ public sealed class AlertSetupControl : UserControl, IAnalysisHost
         }
 
         // The IsNumeric check and the uint parse that follows both use the same message. Only the
-        // parse rejects negatives and values above uint.MaxValue, and only the parse failure
+        // parse rejects negatives and values above int.MaxValue, and only the parse failure
         // refocuses the box.
         if (this.BarCountBox.Text == string.Empty || !DebugLogger.IsNumeric(this.BarCountBox.Text))
         {
@@ -1206,7 +1206,7 @@ public sealed class AlertSetupControl : UserControl, IAnalysisHost
         }
 
         uint barCount;
-        if (!uint.TryParse(this.BarCountBox.Text, out barCount))
+        if (!uint.TryParse(this.BarCountBox.Text, out barCount) || barCount > int.MaxValue)
         {
             this.BarCountBox.SelectAll();
             this.BarCountBox.Focus();
@@ -1377,11 +1377,14 @@ public sealed class AlertSetupControl : UserControl, IAnalysisHost
 
     private void SavedSetupCombo_SelectedIndexChanged(object sender, EventArgs e)
     {
+        string chosen = this.SavedSetupCombo.Text;
         // Saving disables SavedSetupCombo while FillSavedSetups rebuilds its items. The Enabled
-        // check keeps that rebuild from prompting for another save.
+        // check keeps that rebuild from prompting for another save. Saving under a new name
+        // selects that name, so the setup the user chose is selected again.
         if (modified && this.SavedSetupCombo.Enabled)
         {
             SaveSetupWithPrompt(true);
+            SelectItemByText(this.SavedSetupCombo, chosen);
         }
         // The setup is always reloaded after the optional save, so unsaved edits are lost if the
         // user answers No.
@@ -1556,8 +1559,9 @@ public sealed class AlertSetupControl : UserControl, IAnalysisHost
                 last_timeLongSignal_called = DateTime.Now;
             }
         }
-        catch (Exception)
+        catch (Exception ex)
         {
+            host.ShowStatus(ex.Message);
         }
     }
 
@@ -1590,8 +1594,9 @@ public sealed class AlertSetupControl : UserControl, IAnalysisHost
                 last_timeShortSignal_called = DateTime.Now;
             }
         }
-        catch (Exception)
+        catch (Exception ex)
         {
+            host.ShowStatus(ex.Message);
         }
     }
 
@@ -1625,8 +1630,9 @@ public sealed class AlertSetupControl : UserControl, IAnalysisHost
                 host.ShowStatus(StringTable.Get(1932575065) + symbol + StringTable.Get(1932575093));
             }
         }
-        catch (Exception)
+        catch (Exception ex)
         {
+            host.ShowStatus(ex.Message);
         }
     }
 
@@ -1658,8 +1664,9 @@ public sealed class AlertSetupControl : UserControl, IAnalysisHost
                 host.ShowStatus(StringTable.Get(1932575065) + symbol + StringTable.Get(1932575093));
             }
         }
-        catch (Exception)
+        catch (Exception ex)
         {
+            host.ShowStatus(ex.Message);
         }
     }
 
@@ -1701,7 +1708,7 @@ public sealed class AlertSetupControl : UserControl, IAnalysisHost
         order.OrderId = orders.GenerateRandomId();
         order.Side = side;
         // Convert.ToInt32 throws if the count text is not numeric. OnLongSignal and the other
-        // signal handlers swallow that exception, so no order is added.
+        // signal handlers show that exception's message in the status bar, and no order is added.
         order.Quantity = Convert.ToInt32(this.CountUpDown.Text);
         order.Symbol = this.PrimaryCombo.Text;
         // The order's Account is filled from SymbolBox and its Symbol from PrimaryCombo, and the
@@ -1709,12 +1716,16 @@ public sealed class AlertSetupControl : UserControl, IAnalysisHost
         order.Account = this.SymbolBox.Text;
         try
         {
-            // A blank or non-numeric stop value leaves Price at its default rather than stopping
-            // the order.
+            // A blank or non-numeric stop value leaves Price at its default for a market order,
+            // and stops any other order.
             order.Price = Convert.ToDouble(this.StopValueBox.Text);
         }
         catch
         {
+            if (!this.StopRadioD.Checked)
+            {
+                throw;
+            }
         }
 
         // Exactly one stop radio is expected to be checked. If none is, Kind keeps its default.
@@ -1866,9 +1877,11 @@ public sealed class AlertSetupControl : UserControl, IAnalysisHost
         session.ReferenceCount++;
         this.StartButton.Enabled = true;
 
-        // Fewer than three bars restores the idle state without enabling the timer.
+        // Fewer than three bars releases it again and restores the idle state without enabling
+        // the timer.
         if (bars.Length < 3)
         {
+            session.ReferenceCount--;
             EnableControls(true);
             ResetStartButton();
             return;
@@ -1906,6 +1919,8 @@ public sealed class AlertSetupControl : UserControl, IAnalysisHost
         alert_data_tn.AlertScript = this.ThirdScriptBox.Text;
         alert_data_auto.AlertName = StringTable.Get(1932577641);
         alert_data_auto.AlertScript = this.FourthScriptBox.Text;
+        // The history's last bar is already loaded, so the first tick edits it in place.
+        currBarCount = bars.Length;
         PollTimer.Enabled = true;
     }
 
@@ -1942,8 +1957,6 @@ public sealed class AlertSetupControl : UserControl, IAnalysisHost
             alert_data_tn.EditRecord(julianDate, open, high, low, close, (int)volume);
             alert_data_auto.EditRecord(julianDate, open, high, low, close, (int)volume);
         }
-        // currBarCount is static, so every instance of this control shares the last seen record
-        // count.
         currBarCount = (int)recordCount;
     }
 

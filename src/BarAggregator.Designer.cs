@@ -202,6 +202,7 @@ public partial class BarAggregator : UserControl
 		}
 		TickState tmp = new TickState();
 		tmp.Symbol = symbol;
+		tmp.LastTicks = ticks;
 		tickStates.Add(tmp);
 		return 0L;
 	}
@@ -285,7 +286,7 @@ public partial class BarAggregator : UserControl
         public bool IsMatch(BarAggregator.BarSubscription subscription)
         {
             bool result;
-            result = (subscription.Symbol == this.Symbol && subscription.Depth >= this.Ticks && subscription.Period == this.Period && subscription.Source == null);
+            result = (subscription.Symbol == this.Symbol && subscription.Depth >= this.Ticks && subscription.Period == this.Period && subscription.Source != null);
             return result;
         }
     }

@@ -258,7 +258,7 @@ public sealed class SettingsForm : Nevron.UI.WinForm.Controls.NForm
 
         uint barCount;
 
-        if (!uint.TryParse(this.BarsTextBox.Text, out barCount))
+        if (!uint.TryParse(this.BarsTextBox.Text, out barCount) || barCount > int.MaxValue)
         {
             this.BarsTextBox.SelectAll();
             this.BarsTextBox.Focus();

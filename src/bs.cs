@@ -205,9 +205,9 @@ public sealed partial class JulianDateConverter : UserControl, IAnalysisHost
         }
         // 检查推算长度是否输入
         uint calcLength;
-        // uint.TryParse rejects negative or non-numeric text; the same text is converted again
-        // when the request is built.
-        if (!uint.TryParse(barCountTextBox.Text, out calcLength))
+        // uint.TryParse rejects negative or non-numeric text, and a count above int.MaxValue is
+        // refused too; the same text is converted to int when the request is built.
+        if (!uint.TryParse(barCountTextBox.Text, out calcLength) || calcLength > int.MaxValue)
         {
             barCountTextBox.SelectAll();
             barCountTextBox.Focus();
@@ -595,7 +595,7 @@ public sealed partial class JulianDateConverter : UserControl, IAnalysisHost
         this.EnableControls(true);
         runButton.Border.Update();
 
-        if (this.session != null)
+        if (this.session != null && this.session.GetBars().Length >= 1)
         {
             this.session.PendingCount--;
         }
@@ -668,7 +668,7 @@ public sealed partial class JulianDateConverter : UserControl, IAnalysisHost
                         var value2 = tmpStockChartX.GetValue(tmpStockChartX.Symbol + "最低价", (int)Record);
                         tmpStockChartX.AddSymbolObject(0, value2,
                             (int)Record,
-                            STOCKCHARTXLib.SymbolType.soBuySymbolObject,
+                            STOCKCHARTXLib.SymbolType.soSellSymbolObject,
                             "✘平多" + Convert.ToString(Record), "✘平多" + Convert.ToString(fTime));
                         break;
                     case "1 开多":
@@ -678,7 +678,7 @@ public sealed partial class JulianDateConverter : UserControl, IAnalysisHost
                         var value1 = tmpStockChartX.GetValue(tmpStockChartX.Symbol + "最高价", (int)Record);
                         tmpStockChartX.AddSymbolObject(0, value1,
                             (int)Record,
-                            STOCKCHARTXLib.SymbolType.soSellSymbolObject,
+                            STOCKCHARTXLib.SymbolType.soBuySymbolObject,
                             "▲开多" + Convert.ToString(Record), "▲开多" + Convert.ToString(fTime));
                         break;
                     case "2 全平":

@@ -94,6 +94,14 @@ public class AlertTests
                 Pick(p, name);
                 Assert.Equal("1932574834other1932574735", Ui.Messages.Last());
                 Assert.Equal(saved, Read(p, saved));
+
+                // Yes saves the edits under their new name, and the setup chosen is the one loaded.
+                Setups(p).SelectedIndex = -1;
+                Set(p, other);
+                Ui.Answer = DialogResult.Yes;
+                Pick(p, name);
+                Assert.NotEqual("", Get("other"));
+                Assert.Equal(saved, Read(p, saved));
             });
 
             // The stand-in reads its user-data file only when made: a second one on the same files, with a new main window, is a restart of both.
@@ -115,7 +123,7 @@ public class AlertTests
             });
             Assert.Equal("", Get(name));
         }
-        finally { Put(name, ""); }
+        finally { Put(name, ""); Put("other", ""); }
     }
 
     [Fact]
@@ -133,23 +141,30 @@ public class AlertTests
             Assert.Equal(1, Field<TabControl>(p, "ScriptTabs").SelectedIndex);
             Assert.Equal(StartText, C(p, "StartButton").Text);
 
-            Set(p, "SecondScriptBox", "");
+            // a bar count no other test uses: the first tick edits the history's last bar, whatever another page saw
+            Set(p, "SecondScriptBox", "", "BarCountBox", "45");
             Click(p, "StartButton");
             Assert.Equal("1932576466", C(p, "StartButton").Text);
             Assert.True(Ui.Pump(() => Polling(p)));
             TradeSession session = Field<TradeSession>(p, "session");
-            Assert.Equal(new object[] { 60, 60, "CLOSE > 0", 500, 1, true }, new object[] { session.GetBars().Length, first.RecordCount, first.AlertScript,
+            Assert.Equal(new object[] { 45, 45, "CLOSE > 0", 500, 1, true }, new object[] { session.GetBars().Length, first.RecordCount, first.AlertScript,
                 Field<Timer>(p, "PollTimer").Interval, session.ReferenceCount, bars.HasSeries("EURUSD") });
             Assert.True(Ui.Pump(() => Field<bool>(p, "m_bSendLong"), 2000));
+            Assert.Equal(45, first.RecordCount);
 
             Click(p, "StartButton");
             Assert.Equal(StartText, C(p, "StartButton").Text);
-            Assert.Equal(new object[] { false, 0, "", false }, new object[] { Polling(p), first.RecordCount, first.AlertScript, bars.HasSeries("EURUSD") });
+            Assert.Equal(new object[] { false, 0, "", false, 0 }, new object[] { Polling(p), first.RecordCount, first.AlertScript, bars.HasSeries("EURUSD"), session.ReferenceCount });
 
+            StartAlerts(p);
+            Assert.Equal(new[] { 0, 1 }, new[] { session.ReferenceCount, Field<TradeSession>(p, "session").ReferenceCount });
             Click(p, "StartButton");
-            Assert.True(Polling(p));
-            Assert.Same(session, Field<TradeSession>(p, "session"));
-            Assert.Equal(2, session.ReferenceCount);
+
+            // Two bars: the page goes back to idle and holds no reference to the session.
+            Set(p, "BarCountBox", "2");
+            Click(p, "StartButton");
+            Assert.True(Ui.Pump(() => Field<TradeSession>(p, "session")?.GetBars().Length == 2 && C(p, "StartButton").Text == StartText));
+            Assert.Equal(new object[] { false, 0 }, new object[] { Polling(p), Field<TradeSession>(p, "session").ReferenceCount });
         });
     }
 

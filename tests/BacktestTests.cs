@@ -85,7 +85,7 @@ public class BacktestTests
                 Assert.Equal(items.Length - 3, chart.Symbols.Count);
                 foreach (AxStockChartX.ChartSymbol mark in chart.Symbols.Where(s => s.Type != STOCKCHARTXLib.SymbolType.soExitSymbolObject))
                 {
-                    bool open = mark.Type == STOCKCHARTXLib.SymbolType.soSellSymbolObject;
+                    bool open = mark.Type == STOCKCHARTXLib.SymbolType.soBuySymbolObject;
                     double o = chart.GetValue("EURUSD开盘价", mark.Record), c = chart.GetValue("EURUSD收盘价", mark.Record);
                     Assert.True(open ? c > o : c < o);
                     Assert.Equal(chart.GetValue(open ? "EURUSD最高价" : "EURUSD最低价", mark.Record), mark.Value);
@@ -110,12 +110,14 @@ public class BacktestTests
                 Field<Button>(page, "runButton").PerformClick();
                 Fill(page, "EURUSD", "abc", "CLOSE > OPEN", "");
                 Field<Button>(page, "runButton").PerformClick();
+                Fill(page, "EURUSD", "3000000000", "CLOSE > OPEN", "");
+                Field<Button>(page, "runButton").PerformClick();
                 Ui.Answer = DialogResult.No;
                 Fill(page, "EURUSD", "50", "CLOSE > OPEN", "CLOSE >");
                 Field<Button>(page, "runButton").PerformClick();
                 Application.DoEvents();
 
-                Assert.Equal(new[] { "请输入品种", "推算长度有错误", "副图2公式中有错误第1行无法识别: CLOSE >,是否显示帮助信息?" }, Ui.Messages);
+                Assert.Equal(new[] { "请输入品种", "推算长度有错误", "推算长度有错误", "副图2公式中有错误第1行无法识别: CLOSE >,是否显示帮助信息?" }, Ui.Messages);
                 Assert.Equal(2, Field<TabControl>(page, "ruleTabs").SelectedIndex);
                 Assert.Empty(sessions);
                 Assert.Equal(4, host.DockManager.DocumentManager.Documents.Length);
@@ -149,7 +151,7 @@ public class BacktestTests
                     "2024-03-05 11:00:00,1 开多,2", "2024-03-05 12:00:00,0 平多,1.5",
                     "2024-03-05 13:00:00,1 开多,3", "2024-03-05 13:00:00,2 全平,3",
                 }, Items(page));
-                Assert.Equal(new[] { "soSellSymbolObject@1=3", "soBuySymbolObject@2=1", "soSellSymbolObject@3=4", "soExitSymbolObject@3=3" }, Marks(chart));
+                Assert.Equal(new[] { "soBuySymbolObject@1=3", "soSellSymbolObject@2=1", "soBuySymbolObject@3=4", "soExitSymbolObject@3=3" }, Marks(chart));
                 Assert.True(Unlocked(page));
 
                 // Fewer than 3 bars: nothing is charted or listed, but the chart is shown and the page unlocked.
@@ -161,6 +163,11 @@ public class BacktestTests
                 Assert.Equal(7, Items(page).Length);
                 Assert.Same(small.StockChart, host.DockManager.DocumentManager.Documents.Last().Client);
                 Assert.True(Unlocked(page));
+
+                // A session without bars leaves its pending count as it was.
+                TradeSession none = new TradeSession(host, "USDJPY", new List<BarAggregator.Bar>());
+                Call(page, "FinalLoadIndicator", none, "USDJPY");
+                Assert.Equal(new[] { 0, 0 }, new[] { small.PendingCount, none.PendingCount });
             }
         });
     }

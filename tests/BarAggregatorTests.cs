@@ -89,11 +89,11 @@ public class BarAggregatorTests
                 Assert.Equal(new[] { true, false, true }, recorder.NewBars);
                 Assert.Equal(new[] { 0, 0, 1 }, recorder.Indexes);
                 AssertBar(recorder.Snapshots[0], Day.AddHours(10), 1.10, 1.10, 1.10, 1.10, 0);
-                // ComputeDelta (first commit) only learns the count on the 2nd tick, so the first difference is lost.
-                AssertBar(recorder.Bars[1], Day.AddHours(10), 1.10, 1.12, 1.10, 1.12, 0);
+                AssertBar(recorder.Bars[1], Day.AddHours(10), 1.10, 1.12, 1.10, 1.12, 5);
                 AssertBar(recorder.Bars[2], Day.AddMinutes(601), 1.09, 1.09, 1.09, 1.09, 7);
                 Assert.Same(recorder.Bars[0], recorder.Bars[1]);
-                Assert.Equal(new long[] { 0, 0, 7 }, recorder.TickVolumes);
+                Assert.Equal(new long[] { 0, 5, 7 }, recorder.TickVolumes);
+                Assert.Equal(recorder.Bars.Distinct(), aggregator.GetBars("EURUSD", 1, Period.Minutely));
                 Assert.Equal(Day.AddSeconds(36070), aggregator.LastTime);
             }
         });
@@ -140,8 +140,8 @@ public class BarAggregatorTests
                 aggregator.UpdateBarsFromTick("EURUSD", Day.AddHours(10), 1.10, ticks, true, false);
 
             // The repeated last tick (same value and count) is dropped.
-            Assert.Equal(new long[] { 0, 0, 7, 0, 7 }, recorder.TickVolumes);
-            Assert.Equal(14, recorder.Bars.Last().Volume);
+            Assert.Equal(new long[] { 0, 5, 7, 0, 7 }, recorder.TickVolumes);
+            Assert.Equal(19, recorder.Bars.Last().Volume);
         });
     }
 

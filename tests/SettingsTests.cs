@@ -157,9 +157,12 @@ public class SettingsTests
             List<bool> stillOpen = new List<bool>();
             Ui.OnDialog = form =>
             {
-                Field<TextBox>(form, "BarsTextBox").Text = "-1";
-                Click(form, "OkButton");
-                stillOpen.Add(form.Visible);
+                foreach (string bad in new[] { "-1", "3000000000" })
+                {
+                    Field<TextBox>(form, "BarsTextBox").Text = bad;
+                    Click(form, "OkButton");
+                    stillOpen.Add(form.Visible);
+                }
                 Field<TextBox>(form, "BarsTextBox").Text = "10";
                 Click(form, "OkButton");
                 stillOpen.Add(form.Visible);
@@ -172,9 +175,10 @@ public class SettingsTests
             {
                 Assert.Equal(DialogResult.Cancel, form.ShowDialog());
             }
-            Assert.Equal(new[] { true, true, true }, stillOpen);
+            Assert.Equal(new[] { true, true, true, true }, stillOpen);
             Assert.Equal(new[]
             {
+                "BAR ID范围参数无效！",
                 "BAR ID范围参数无效！",
                 "扫描品种数量不能少于 2 要求！\r\n请重新指定！",
                 "你指定的扫描品种数量已经超过了 5000 个上限！\r\n请重新指定！",
