@@ -134,7 +134,7 @@ public sealed partial class OrderDialog : NForm
 		this.numPrice.DecimalPlaces = 2;
 		this.numPrice.Increment = new decimal(new int[] { 0, 0, 0, 0 });
 		this.numPrice.Location = new System.Drawing.Point(75, 164);
-		this.numPrice.Maximum = new decimal(new int[] { 10000, 0, 0, 0 });
+		this.numPrice.Maximum = decimal.MaxValue;
 		this.numPrice.Name = "numPrice";
 		this.numPrice.Size = new System.Drawing.Size(120, 20);
 		this.numPrice.TabIndex = 20;

@@ -155,6 +155,7 @@ public sealed partial class OrderDialog : NForm
 			this.txtSymbol.Text = currentSymbol;
 			this.numPrice.Value = currentPrice;
 			// numQty starts at the maximum, so the default order is for the full allowed quantity.
+			this.numQty.Maximum = maxQuantity;
 			this.numQty.Value = maxQuantity;
 			// rbBuy and rbSell have AutoCheck off, so the sell button must be checked explicitly.
 			bool flag = !this.rbBuy.Checked;
@@ -169,8 +170,10 @@ public sealed partial class OrderDialog : NForm
 			refreshThread = new Thread(new ThreadStart(RefreshPriceLoop));
 			refreshThread.Start();
 		}
-		catch (Exception)
+		catch (Exception ex)
 		{
+			MessageBox.Show(ex.Message, "Message", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+			base.DialogResult = DialogResult.Cancel;
 		}
 	}
 
@@ -212,6 +215,7 @@ public sealed partial class OrderDialog : NForm
 		}
 		catch (Exception e1)
 		{
+			MessageBox.Show(e1.Message, "Message", MessageBoxButtons.OK, MessageBoxIcon.Hand);
 		}
 	}
 

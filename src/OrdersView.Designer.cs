@@ -81,9 +81,12 @@ public sealed partial class OrdersView : UserControl, IOrdersView
             changeOrderToolStripMenuItem.Enabled = false;
         }
 
+        // The refresh runs on this view's thread, one at a time, and the timer is disposed with the view.
         System.Timers.Timer aTimer = new System.Timers.Timer(3 * (1000));
+        aTimer.SynchronizingObject = this;
         aTimer.Elapsed += new ElapsedEventHandler(updateTable_Method);
         aTimer.Enabled = true;
+        components.Add(aTimer);
     }
 
     /// <summary>
@@ -137,8 +140,9 @@ public sealed partial class OrdersView : UserControl, IOrdersView
             watch.Stop();
             BarAggregator.AppendLog(DateTime.Now.ToString() + StringTable.Get(1932583727) + watch.ElapsedMilliseconds + StringTable.Get(1932583719), StringTable.Get(1932585330));
         }
-        catch (Exception)
+        catch (Exception ex)
         {
+            _frmMain.ShowStatus(ex.Message);
         }
     }
 
@@ -307,9 +311,12 @@ public sealed partial class OrdersView : UserControl, IOrdersView
                 continue;
 
             double profit = 0d;
-            NumberParser.ToDecimal(row.Cells[StringTable.Get(1932583208)].Value);
-            NumberParser.ToDecimal(row.Cells[StringTable.Get(1932583246)].Value);
+            decimal currentPrice = NumberParser.ToDecimal(row.Cells[StringTable.Get(1932583208)].Value);
+            decimal price = NumberParser.ToDecimal(row.Cells[StringTable.Get(1932583246)].Value);
             int quantity = (int)Math.Round((double)NumberParser.ToNumber(row.Cells[StringTable.Get(1932583089)].Value));
+            profit = (double)(currentPrice - price) * quantity;
+            if (Convert.ToString(row.Cells[StringTable.Get(1932583071)].Value) != StringTable.Get(1932584477))
+                profit = -profit;
 
             if (profit > 0d)
             {
@@ -610,18 +617,21 @@ public sealed partial class OrdersView : UserControl, IOrdersView
             } // if (dgvHitTest.Type == DataGridViewHitTestType.Cell)
             else
             {
-                OrdersGrid.SelectedRows[0].Cells["Symbol"].Value.ToString();
+                //No row under the pointer: keep the row recorded before, while it is still there
+                if (rowIndex_toolstrip >= OrdersGrid.RowCount)
+                    return;
+                OrdersGrid.Rows[rowIndex_toolstrip].Cells["Symbol"].Value.ToString();
             }
 
             //Perform other checks and enable disable the Toolstrip Menu Items
             selectSymbolMenuItem.Enabled = true;
 
-            if (Convert.ToInt32(OrdersGrid.SelectedRows[0].Cells[StringTable.Get(1932583265)].Value) == 0)
+            if (Convert.ToInt32(OrdersGrid.Rows[rowIndex_toolstrip].Cells[StringTable.Get(1932583265)].Value) == 0)
                 segregrateToolStripMenuItem.Enabled = false;
             else
                 segregrateToolStripMenuItem.Enabled = true;
 
-            if (Convert.ToInt32(OrdersGrid.SelectedRows[0].Cells[StringTable.Get(1932583295)].Value) == 0)
+            if (Convert.ToInt32(OrdersGrid.Rows[rowIndex_toolstrip].Cells[StringTable.Get(1932583295)].Value) == 0)
             {
                 changeOrderToolStripMenuItem.Enabled = false;
             }
@@ -728,8 +738,9 @@ public sealed partial class OrdersView : UserControl, IOrdersView
                 _ordersPresenter.PlaceOrder(dialog.BuildOrder());
             }
         }
-        catch (Exception)
+        catch (Exception ex)
         {
+            WriteError("{0}", new object[] { ex.Message });
         }
     }
 
@@ -779,8 +790,9 @@ public sealed partial class OrdersView : UserControl, IOrdersView
                 _ordersPresenter.PlaceOrder(dialog.BuildOrder());
             }
         }
-        catch (Exception)
+        catch (Exception ex)
         {
+            WriteError("{0}", new object[] { ex.Message });
         }
     }
 
@@ -814,8 +826,9 @@ public sealed partial class OrdersView : UserControl, IOrdersView
                 _ordersPresenter.PlaceOrder(form.BuildOrder());
             }
         }
-        catch (Exception)
+        catch (Exception ex)
         {
+            WriteError("{0}", new object[] { ex.Message });
         }
     }
 
@@ -849,8 +862,9 @@ public sealed partial class OrdersView : UserControl, IOrdersView
             orderInfo.SL = 0M;
             _ordersPresenter.PlaceOrder(orderInfo);
         }
-        catch (Exception)
+        catch (Exception ex)
         {
+            WriteError("{0}", new object[] { ex.Message });
         }
     }
 
@@ -884,8 +898,9 @@ public sealed partial class OrdersView : UserControl, IOrdersView
             orderInfo.AcceptedAd = DateTime.Now;
             _ordersPresenter.PlaceOrder(orderInfo);
         }
-        catch (Exception)
+        catch (Exception ex)
         {
+            WriteError("{0}", new object[] { ex.Message });
         }
     }
 

@@ -121,8 +121,13 @@ public class OrdersTests
     static void RightClick(OrdersView view, DataGridView grid, int no)
     {
         Rectangle cell = grid.GetCellDisplayRectangle(4, Row(grid, no).Index, false);
+        RightClick(view, grid, new Point(cell.X + 5, cell.Y + 5));
+    }
+
+    static void RightClick(OrdersView view, DataGridView grid, Point at)
+    {
         foreach (int message in new[] { 0x204, 0x205 }) // WM_RBUTTONDOWN, WM_RBUTTONUP
-            typeof(Control).GetMethod("WndProc", Private).Invoke(grid, new object[] { Message.Create(grid.Handle, message, (IntPtr)2, (IntPtr)((cell.Y + 5) << 16 | (cell.X + 5))) });
+            typeof(Control).GetMethod("WndProc", Private).Invoke(grid, new object[] { Message.Create(grid.Handle, message, (IntPtr)2, (IntPtr)(at.Y << 16 | at.X)) });
         Field<ContextMenuStrip>(view, "GridContextMenu").Close();
     }
 
@@ -140,6 +145,15 @@ public class OrdersTests
                 Click(view, "segregrateToolStripMenuItem");
                 Assert.Equal("Do you want to Edit the Order \"" + second + "\" for Order ID EUR/USD?", Ui.Messages[1]);
                 Assert.Equal(new[] { 1.07, 0 }, new[] { first, second }.Select(no => double.Parse(ServerOrder(no)[9], Inv)));
+
+                // The last row, clicked and right-clicked, is closed: the reload selects no row, and a right-click below the rows asks nothing.
+                typeof(OrdersView).GetField("SelectedIndex", Private).SetValue(view, Row(grid, second).Index);
+                Place("EURUSD", 1, 100000, second);
+                view.LoadOrders("", "");
+                Assert.Equal(0, grid.SelectedRows.Count);
+                int asked = Ui.Messages.Count;
+                RightClick(view, grid, new Point(5, grid.Height - 5));
+                Assert.Equal(asked, Ui.Messages.Count);
             }
             finally { Place("EURUSD", 1, 100000, second); }
         }, "&sl=1.07&tp=1.1");
@@ -179,10 +193,13 @@ public class OrdersTests
     [Fact]
     public void SoldOrderClosesPartOfTheOrder()
     {
-        WithOrder("GBPUSD", 0, 5, (host, view, grid, no) =>
+        // a quantity above 100 and prices above 10000
+        double old = Quote("XAUUSD", 2);
+        SetBid("XAUUSD", 12000.5);
+        try { WithOrder("XAUUSD", 0, 150, (host, view, grid, no) =>
         {
             Select(view, grid, no);
-            decimal bid = Convert.ToDecimal(Quote("GBPUSD", 2));
+            decimal bid = 12000.5m;
             var seen = new List<object>();
             Ui.OnDialog = f =>
             {
@@ -191,9 +208,23 @@ public class OrdersTests
                 Field<Button>(f, "btnOK").PerformClick();
             };
             Click(view, "soldOrderToolStripMenuItem");
-            Assert.Equal(new object[] { true, 5m, true }, seen);
-            Assert.Equal(3, Num(Row(grid, no).Cells[6].Value));
+            Assert.Equal(new object[] { true, 150m, true }, seen);
+            Assert.Equal(148, Num(Row(grid, no).Cells[6].Value));
+        }); }
+        finally { SetBid("XAUUSD", old); }
+    }
+
+    [Fact]
+    public void TheRefreshRunsOnTheViewsThreadAndStopsWithIt()
+    {
+        System.Timers.Timer timer = null;
+        InView((host, view, grid) =>
+        {
+            timer = Field<System.ComponentModel.IContainer>(view, "components").Components.OfType<System.Timers.Timer>().Single();
+            Assert.Same(view, timer.SynchronizingObject);
+            Assert.True(timer.Enabled);
         });
+        Assert.False(timer.Enabled);
     }
 
     [Fact]
@@ -237,6 +268,12 @@ public class OrdersTests
             add("T-1", E.OrderStatus.Pending, "EUR/USD", E.PositionSide.LongSide, 5, 1.5);
             Assert.Equal(new object[] { "Pending", "EUR/USD", "1932584659", 5, 1.5 }, Cells(Row(grid, "T-1"), 1, 4, 5, 6, 7));
             Assert.Equal("193259049751932590670EUR/USD1932575093", Ui.Status(host));
+            // a row that the server does not hold has no ticket number to update: the double-click says so
+            grid.ClearSelection();
+            Row(grid, "T-1").Selected = true;
+            Ui.OnDialog = f => Ui.Messages.Add("a dialog");
+            typeof(DataGridView).GetMethod("OnCellDoubleClick", Private).Invoke(grid, new object[] { new DataGridViewCellEventArgs(4, Row(grid, "T-1").Index) });
+            Assert.Single(Ui.Messages);
             Settings.Default.Announce = true;
             add("T-2", E.OrderStatus.Pending, "GBP/USD", E.PositionSide.ShortSide, 1, 2);
             Assert.Equal("ShortSide1932582629GBP/USD19325906552", Ui.Status(host));
