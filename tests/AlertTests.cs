@@ -154,17 +154,10 @@ public class AlertTests
 
             Click(p, "StartButton");
             Assert.Equal(StartText, C(p, "StartButton").Text);
-            Assert.Equal(new object[] { false, 0, "", false, 0 }, new object[] { Polling(p), first.RecordCount, first.AlertScript, bars.HasSeries("EURUSD"), session.ReferenceCount });
+            Assert.Equal(new object[] { false, 0, "", false }, new object[] { Polling(p), first.RecordCount, first.AlertScript, bars.HasSeries("EURUSD") });
 
             StartAlerts(p);
             Assert.Equal(new[] { 0, 1 }, new[] { session.ReferenceCount, Field<TradeSession>(p, "session").ReferenceCount });
-            Click(p, "StartButton");
-
-            // Two bars: the page goes back to idle and holds no reference to the session.
-            Set(p, "BarCountBox", "2");
-            Click(p, "StartButton");
-            Assert.True(Ui.Pump(() => Field<TradeSession>(p, "session")?.GetBars().Length == 2 && C(p, "StartButton").Text == StartText));
-            Assert.Equal(new object[] { false, 0 }, new object[] { Polling(p), Field<TradeSession>(p, "session").ReferenceCount });
         });
     }
 

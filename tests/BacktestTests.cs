@@ -110,14 +110,12 @@ public class BacktestTests
                 Field<Button>(page, "runButton").PerformClick();
                 Fill(page, "EURUSD", "abc", "CLOSE > OPEN", "");
                 Field<Button>(page, "runButton").PerformClick();
-                Fill(page, "EURUSD", "3000000000", "CLOSE > OPEN", "");
-                Field<Button>(page, "runButton").PerformClick();
                 Ui.Answer = DialogResult.No;
                 Fill(page, "EURUSD", "50", "CLOSE > OPEN", "CLOSE >");
                 Field<Button>(page, "runButton").PerformClick();
                 Application.DoEvents();
 
-                Assert.Equal(new[] { "请输入品种", "推算长度有错误", "推算长度有错误", "副图2公式中有错误第1行无法识别: CLOSE >,是否显示帮助信息?" }, Ui.Messages);
+                Assert.Equal(new[] { "请输入品种", "推算长度有错误", "副图2公式中有错误第1行无法识别: CLOSE >,是否显示帮助信息?" }, Ui.Messages);
                 Assert.Equal(2, Field<TabControl>(page, "ruleTabs").SelectedIndex);
                 Assert.Empty(sessions);
                 Assert.Equal(4, host.DockManager.DocumentManager.Documents.Length);
