@@ -310,11 +310,10 @@ public sealed partial class OrdersView : UserControl, IOrdersView
             if (status == OrderEnums.OrderStatus.Closed || status == OrderEnums.OrderStatus.Expired || status == OrderEnums.OrderStatus.Rejected)
                 continue;
 
-            double profit = 0d;
             decimal currentPrice = NumberParser.ToDecimal(row.Cells[StringTable.Get(1932583208)].Value);
             decimal price = NumberParser.ToDecimal(row.Cells[StringTable.Get(1932583246)].Value);
             int quantity = (int)Math.Round((double)NumberParser.ToNumber(row.Cells[StringTable.Get(1932583089)].Value));
-            profit = (double)(currentPrice - price) * quantity;
+            double profit = (double)(currentPrice - price) * quantity;
             if (Convert.ToString(row.Cells[StringTable.Get(1932583071)].Value) != StringTable.Get(1932584477))
                 profit = -profit;
 
