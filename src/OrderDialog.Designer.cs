@@ -24,8 +24,7 @@ public sealed partial class OrderDialog : NForm
 
 	protected override void Dispose(bool disposing)
 	{
-		bool skip = !disposing || components == null;
-		if(!skip)
+		if (disposing && components != null)
 		{
 			components.Dispose();
 		}

@@ -48,8 +48,7 @@ public sealed partial class OrderDialog : NForm
 
 	public string GetSymbol()
 	{
-		string symbol = currentSymbol;
-		return symbol;
+		return currentSymbol;
 	}
 
 	public void SetSymbol(string symbol)
@@ -62,8 +61,7 @@ public sealed partial class OrderDialog : NForm
 	/// </summary>
 	public decimal GetPrice()
 	{
-		decimal value = currentPrice;
-		return value;
+		return currentPrice;
 	}
 
 	/// <summary>
@@ -80,8 +78,7 @@ public sealed partial class OrderDialog : NForm
 	/// </summary>
 	public decimal GetMaxQuantity()
 	{
-		decimal value = maxQuantity;
-		return value;
+		return maxQuantity;
 	}
 
 	
@@ -95,8 +92,7 @@ public sealed partial class OrderDialog : NForm
 
 	public bool GetIsBuy()
 	{
-		bool value = isBuy;
-		return value;
+		return isBuy;
 	}
 
 	/// <summary>
@@ -109,8 +105,7 @@ public sealed partial class OrderDialog : NForm
 
 	public TradeType GetTradeType()
 	{
-		TradeType value = tradeType;
-		return value;
+		return tradeType;
 	}
 
 	public void SetTradeType(TradeType value)
@@ -120,8 +115,7 @@ public sealed partial class OrderDialog : NForm
 
 	public int GetTicketId()
 	{
-		int value = ticketId;
-		return value;
+		return ticketId;
 	}
 
 	public void SetTicketId(int value)
@@ -158,8 +152,7 @@ public sealed partial class OrderDialog : NForm
 			this.numQty.Maximum = maxQuantity;
 			this.numQty.Value = maxQuantity;
 			// rbBuy and rbSell have AutoCheck off, so the sell button must be checked explicitly.
-			bool flag = !this.rbBuy.Checked;
-			if (flag)
+			if (!this.rbBuy.Checked)
 			{
 				this.rbSell.Checked = true;
 			}
@@ -186,8 +179,7 @@ public sealed partial class OrderDialog : NForm
 		{
             //校验传递的订单是否合法
 			string text = this.BuildOrder().Validate();
-			bool flag = !string.IsNullOrEmpty(text);
-			if (flag)
+			if (!string.IsNullOrEmpty(text))
 			{
 				MessageBox.Show(text, "Message", MessageBoxButtons.OK, MessageBoxIcon.Hand);
 				// DialogResult None keeps the dialog open after a failed validation so the user
@@ -197,8 +189,7 @@ public sealed partial class OrderDialog : NForm
 			else
 			{
                 //校验订购买的量是否合法
-				flag = !(this.numQty.Value < new decimal(1)) && !(this.numQty.Value > maxQuantity);
-				if (!flag)
+				if (this.numQty.Value < 1M || this.numQty.Value > maxQuantity)
 				{
 					MessageBox.Show("Order qty range error!", "Message", MessageBoxButtons.OK, MessageBoxIcon.Hand);
 				}
@@ -248,13 +239,11 @@ public sealed partial class OrderDialog : NForm
 	{
 		try
 		{
-			bool flag = this.numPrice.InvokeRequired;
-			if (flag)
+			if (this.numPrice.InvokeRequired)
 			{
                 // Called from the worker thread, so it re-enters itself through Invoke; numPrice
                 // may only be set on the UI thread.
-                RefreshHandler method = new RefreshHandler(this.RefreshPrice);
-				base.Invoke(method);
+				base.Invoke(new RefreshHandler(this.RefreshPrice));
 			}
 			else
 			{

@@ -13,11 +13,10 @@ public sealed class SettingsForm : Nevron.UI.WinForm.Controls.NForm
         this.userDataList = userDataList;
         this.InitializeComponent();
         this.Palette = HostContext.CurrentPalette;
-        Nevron.UI.WinForm.Controls.NListBoxItem listBoxItem;
         this.PeriodicityBox.Items.Clear();
         foreach (KeyValuePair<object, string> keyValuePair in EnumDescriptions.GetDescriptions(typeof(HistoryPeriodicity)))
         {
-            listBoxItem = new Nevron.UI.WinForm.Controls.NListBoxItem();
+            Nevron.UI.WinForm.Controls.NListBoxItem listBoxItem = new Nevron.UI.WinForm.Controls.NListBoxItem();
             listBoxItem.Tag = keyValuePair.Key;
             listBoxItem.Text = keyValuePair.Value;
             this.PeriodicityBox.Items.Add(listBoxItem);
@@ -318,8 +317,7 @@ public sealed class SettingsForm : Nevron.UI.WinForm.Controls.NForm
             return;
         }
 
-        StreamReader streamReader = new StreamReader(scanSymbols);
-        try
+        using (StreamReader streamReader = new StreamReader(scanSymbols))
         {
             List<string> list = new List<string>();
             list.AddRange(streamReader.ReadToEnd().Split(new string[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries));
@@ -340,19 +338,12 @@ public sealed class SettingsForm : Nevron.UI.WinForm.Controls.NForm
             this.userDataList.SetScanSymbols(list);
             if (list.Count > 0)
             {
-                int num2 = scanSymbols.LastIndexOf('\\');
-                if (num2 > 0)
+                int slash = scanSymbols.LastIndexOf('\\');
+                if (slash > 0)
                 {
-                    scanSymbols = scanSymbols.Substring(num2 + 1);
+                    scanSymbols = scanSymbols.Substring(slash + 1);
                 }
                 this.ScanInfoLabel.Text = scanSymbols + Environment.NewLine + list.Count + "品种";
-            }
-        }
-        finally
-        {
-            if (streamReader != null)
-            {
-                ((IDisposable)streamReader).Dispose();
             }
         }
     }
@@ -368,43 +359,41 @@ public sealed class SettingsForm : Nevron.UI.WinForm.Controls.NForm
     }
     private void txtScript_TextChanged(object sender, EventArgs e)
     {
-        int num = 0;
-        int num2 = 0;
-        int num3 = 0;
+        int largest = 0;
+        int opened = 0;
+        int closed = 0;
         StringBuilder stringBuilder = new StringBuilder();
         string text = this.ScriptTextBox.Text;
-        int num4 = 0;
-        while (num4 < text.Length)
+        int index = 0;
+        while (index < text.Length)
         {
-            char c = text[num4];
+            char c = text[index];
             
             if (c == '(')
             {
-                num2++;
+                opened++;
             }
             else if (c == ')')
             {
-                num3++;
+                closed++;
             }
 
-            bool flag = num2 != num3;
-
-            if (flag && (((byte)c) > 47) && (((byte)c) < 58))
+            if (opened != closed && (((byte)c) > 47) && (((byte)c) < 58))
             {
                 stringBuilder.Append(c);
             }
             else
             {
-                int num5;
-                if (int.TryParse(stringBuilder.ToString(), out num5) && (num5 > num))
+                int number;
+                if (int.TryParse(stringBuilder.ToString(), out number) && (number > largest))
                 {
-                    num = num5;
+                    largest = number;
                 }
                 stringBuilder.Length = 0;
             }
-            num4++;
+            index++;
         }
-        this.BarsTextBox.Text = num.ToString();
+        this.BarsTextBox.Text = largest.ToString();
     }
     private void bntScanBrowse_Click(object sender, EventArgs e)
     {
@@ -425,10 +414,10 @@ public sealed class SettingsForm : Nevron.UI.WinForm.Controls.NForm
         this.BarsTextBox.Text = DebugLogger.Coalesce<int>(M4.Properties.Settings.Default.Bars, 0, 250).ToString();
         this.PeriodicityBox.SelectedIndex = 0;
         string text = DebugLogger.Coalesce<string>(M4.Properties.Settings.Default.Periodicity, string.Empty, "日线");
-        int num = this.PeriodicityBox.FindStringExact(text);
-        if (num != -1)
+        int index = this.PeriodicityBox.FindStringExact(text);
+        if (index != -1)
         {
-            this.PeriodicityBox.SelectedIndex = num;
+            this.PeriodicityBox.SelectedIndex = index;
         }
     }
     internal Label PeriodicityLabel;
