@@ -31,28 +31,17 @@ public partial class BarAggregator : UserControl
 		}
 		public override string ToString()
 		{
-			string format = "DateTime:{0}, Open:{1},Close:{2},Low:{3},High:{4},Volumn:{5}";
-			object[] args = new object[6];
-			args[0] = Time;
-			args[1] = Open;
-			args[2] = Close;
-			args[3] = Low;
-			args[4] = High;
-			args[5] = Volume;
-            return string.Format(format, args);
+			return string.Format("DateTime:{0}, Open:{1},Close:{2},Low:{3},High:{4},Volumn:{5}", Time, Open, Close, Low, High, Volume);
 		}
 	}
 	public sealed class BarUpdate
 	{
 		public string Symbol;
-		public BarAggregator.BarPeriod Period;
+		public BarPeriod Period;
 		public long Ticks;
-		public BarAggregator.Bar previousBar;
-		public BarAggregator.Bar Bar;
-		public System.DateTime Time;
-		public BarUpdate()
-		{
-		}
+		public Bar previousBar;
+		public Bar Bar;
+		public DateTime Time;
 	}
 	public enum BarPeriod
 	{
@@ -88,15 +77,15 @@ public partial class BarAggregator : UserControl
 	}
 
 
-	public System.DateTime LastTime;
+	public DateTime LastTime;
 	private IContainer components = null;
 
 
-	private readonly System.Collections.Generic.List<BarAggregator.LastValueState> lastValues = new System.Collections.Generic.List<BarAggregator.LastValueState>();
-	private readonly System.Collections.Generic.List<BarAggregator.BarSubscription> series = new System.Collections.Generic.List<BarAggregator.BarSubscription>();
-	private readonly System.Collections.Generic.List<BarAggregator.TickState> tickStates = new System.Collections.Generic.List<BarAggregator.TickState>();
-	private System.DateTime lastCall = System.DateTime.MinValue;
-	private readonly System.Random random = new System.Random();
+	private readonly List<LastValueState> lastValues = new List<LastValueState>();
+	private readonly List<BarSubscription> series = new List<BarSubscription>();
+	private readonly List<TickState> tickStates = new List<TickState>();
+	private DateTime lastCall = DateTime.MinValue;
+	private readonly Random random = new Random();
 
 	public BarAggregator()
 	{
@@ -105,8 +94,7 @@ public partial class BarAggregator : UserControl
 
 	protected override void Dispose(bool disposing)
 	{
-		bool skip = !disposing || this.components == null;
-		if(!skip)
+		if (disposing && this.components != null)
 		{
 			this.components.Dispose();
 		}
@@ -132,49 +120,44 @@ public partial class BarAggregator : UserControl
 		}
 	}
 
-	public void RaiseDueSamples(System.DateTime e)
+	public void RaiseDueSamples(DateTime now)
 	{
-		System.TimeSpan timeSpan = e - lastCall;
-		bool flag = timeSpan.TotalSeconds < 15;
-		if(!flag)
+		TimeSpan timeSpan = now - lastCall;
+		if(timeSpan.TotalSeconds >= 15)
 		{
-			lastCall = e;
+			lastCall = now;
 			for(int i = 0; i < lastValues.Count; i++)
 			{
-				flag = !lastValues[i].IsInitialized;
-				if(!flag)
+				if(lastValues[i].IsInitialized)
 				{
-					flag = (e.Hour != 16 || e.Minute == 0 && e.Second == 0);
-					if(!flag)
+					if(now.Hour == 16 && (now.Minute != 0 || now.Second != 0))
 					{
 						continue;
 					}
-					flag = (e.Hour <= 16 && e.Hour >= 9);
-					if(!flag)
+					if(now.Hour > 16 || now.Hour < 9)
 					{
 						continue;
 					}
 				}
-				this.UpdateBarsFromTick(lastValues[i].Symbol, e, lastValues[i].Value, lastValues[i].Ticks, lastValues[i].IsInitialized, true);
+				this.UpdateBarsFromTick(lastValues[i].Symbol, now, lastValues[i].Value, lastValues[i].Ticks, lastValues[i].IsInitialized, true);
 			}
 		}
 	}
 
-	public void AppendBarUpdate(BarAggregator.BarUpdate e)
+	public void AppendBarUpdate(BarUpdate update)
 	{
 		for(int i = 0; i < series.Count; i++)
 		{
-			bool flag = series[i].Symbol != e.Symbol || series[i].Bars.Count != 0;
-			if(!flag)
+			if(series[i].Symbol == update.Symbol && series[i].Bars.Count == 0)
 			{
-                System.Collections.Generic.List<BarAggregator.Bar> list = series[i].Bars;
-				list.Add(new BarAggregator.Bar());
-				list[list.Count - 1].Time = e.Bar.Time;
-				list[list.Count - 1].Open = e.Bar.Open;
-				list[list.Count - 1].High = e.Bar.High;
-				list[list.Count - 1].Low = e.Bar.Low;
-				list[list.Count - 1].Close = e.Bar.Close;
-				list[list.Count - 1].Volume = e.Bar.Volume;
+				List<Bar> list = series[i].Bars;
+				list.Add(new Bar());
+				list[list.Count - 1].Time = update.Bar.Time;
+				list[list.Count - 1].Open = update.Bar.Open;
+				list[list.Count - 1].High = update.Bar.High;
+				list[list.Count - 1].Low = update.Bar.Low;
+				list[list.Count - 1].Close = update.Bar.Close;
+				list[list.Count - 1].Volume = update.Bar.Volume;
 				series[i].Bars = list;
 				break;
 			}
@@ -185,35 +168,30 @@ public partial class BarAggregator : UserControl
 	{
 		for(int i = 0; i < tickStates.Count; i++)
 		{
-			bool flag = tickStates[i].Symbol != symbol;
-			if(flag)
+			if(tickStates[i].Symbol == symbol)
 			{
-			}
-			else
-			{
-				flag = (tickStates[i].LastTicks > 0L && ticks > 0L);
-				if(flag)
+				if(tickStates[i].LastTicks > 0L && ticks > 0L)
 				{
 					tickStates[i].Delta = ticks - tickStates[i].LastTicks;
 				}
 				tickStates[i].LastTicks = ticks;
-				return System.Math.Max(tickStates[i].Delta, 0L);
+				return Math.Max(tickStates[i].Delta, 0L);
 			}
 		}
-		TickState tmp = new TickState();
-		tmp.Symbol = symbol;
-		tmp.LastTicks = ticks;
-		tickStates.Add(tmp);
+		TickState state = new TickState();
+		state.Symbol = symbol;
+		state.LastTicks = ticks;
+		tickStates.Add(state);
 		return 0L;
 	}
 
-	public virtual System.Collections.Generic.List<BarAggregator.Bar> GenerateSampleBars(string symbol, IAnalysisHost host, BarAggregator.BarPeriod period, int depth, long count)
+	public virtual List<Bar> GenerateSampleBars(string symbol, IAnalysisHost host, BarPeriod period, int depth, long count)
 	{
-		System.Collections.Generic.List<BarAggregator.Bar> list = new System.Collections.Generic.List<BarAggregator.Bar>();
+		List<Bar> list = new List<Bar>();
 		for(int i = 0; i < count; i++)
 		{
-			BarAggregator.Bar bar = new BarAggregator.Bar();
-			bar.Time = System.DateTime.Now.AddHours(i);
+			Bar bar = new Bar();
+			bar.Time = DateTime.Now.AddHours(i);
 			bar.Open = this.random.NextDouble();
 			bar.High = this.random.NextDouble();
 			bar.Low = this.random.NextDouble();
@@ -224,18 +202,17 @@ public partial class BarAggregator : UserControl
 		return list;
 	}
 
-	public void RegisterSeries(string symbol, IAnalysisHost host, BarAggregator.BarPeriod period, int depth)
+	public void RegisterSeries(string symbol, IAnalysisHost host, BarPeriod period, int depth)
 	{
-		bool flag = (host == null);
-		if(!flag)
+		if(host != null)
 		{
-			BarAggregator.BarSubscription tmp = new BarAggregator.BarSubscription();
-			tmp.Symbol = symbol;
-			tmp.Period = period;
-			tmp.Depth = depth;
-			tmp.Source = host;
-			tmp.Bars = new System.Collections.Generic.List<BarAggregator.Bar>();
-			series.Add(tmp);
+			BarSubscription subscription = new BarSubscription();
+			subscription.Symbol = symbol;
+			subscription.Period = period;
+			subscription.Depth = depth;
+			subscription.Source = host;
+			subscription.Bars = new List<Bar>();
+			series.Add(subscription);
 		}
 	}
 
@@ -244,11 +221,9 @@ public partial class BarAggregator : UserControl
 		bool result = false;
 		for(int i = 0; i < series.Count; i++)
 		{
-			bool flag = !(series[i].Symbol == symbol) || series[i].Source == null;
-			if(!flag)
+			if(series[i].Symbol == symbol && series[i].Source != null)
 			{
-				flag = (!(series[i].Source.GetNativeHandle() == host.GetNativeHandle()));
-				if(!flag)
+				if(series[i].Source.GetNativeHandle() == host.GetNativeHandle())
 				{
 					series.RemoveAt(i);
 					i--;
@@ -264,9 +239,7 @@ public partial class BarAggregator : UserControl
         public string Symbol;
         public bool IsMatch(BarSubscription subscription)
         {
-            bool result;
-            result = subscription.Symbol == this.Symbol;
-            return result;
+            return subscription.Symbol == this.Symbol;
         }
     }
 
@@ -274,72 +247,66 @@ public partial class BarAggregator : UserControl
 	{
         SymbolFilter filter = new SymbolFilter();
 		filter.Symbol = symbol;
-		bool result = System.Linq.Enumerable.Any<BarAggregator.BarSubscription>(this.series, new Func<BarAggregator.BarSubscription, bool>(filter.IsMatch));
-		return result;
+		return this.series.Any(filter.IsMatch);
 	}
 
     private sealed class SeriesQuery
     {
         public string Symbol;
         public long Ticks;
-        public BarAggregator.BarPeriod Period;
-        public bool IsMatch(BarAggregator.BarSubscription subscription)
+        public BarPeriod Period;
+        public bool IsMatch(BarSubscription subscription)
         {
-            bool result;
-            result = (subscription.Symbol == this.Symbol && subscription.Depth >= this.Ticks && subscription.Period == this.Period && subscription.Source != null);
-            return result;
+            return subscription.Symbol == this.Symbol && subscription.Depth >= this.Ticks && subscription.Period == this.Period && subscription.Source != null;
         }
     }
 
-	public System.Collections.Generic.List<BarAggregator.Bar> GetBars(string symbol, long ticks, BarAggregator.BarPeriod period)
+	public List<Bar> GetBars(string symbol, long ticks, BarPeriod period)
 	{
         SeriesQuery query = new SeriesQuery();
 		query.Symbol = symbol;
 		query.Ticks = ticks;
 		query.Period = period;
-		System.Collections.Generic.IEnumerable<BarAggregator.BarSubscription> source = System.Linq.Enumerable.Where<BarAggregator.BarSubscription>(this.series, new Func<BarAggregator.BarSubscription, bool>(query.IsMatch));
-		System.Collections.Generic.List<BarAggregator.Bar> result = System.Linq.Enumerable.FirstOrDefault<System.Collections.Generic.List<BarAggregator.Bar>>(System.Linq.Enumerable.Select<BarAggregator.BarSubscription, System.Collections.Generic.List<BarAggregator.Bar>>(source, 
-            new Func<BarAggregator.BarSubscription, System.Collections.Generic.List<BarAggregator.Bar>>(SelectBars)));
-		return result;
+		return this.series.Where(query.IsMatch).Select(SelectBars).FirstOrDefault();
 	}
 
-	public System.DateTime TruncateTime(System.DateTime e, BarAggregator.BarPeriod period)
+	public DateTime TruncateTime(DateTime time, BarPeriod period)
 	{
-		System.DateTime result = default(System.DateTime);
+		DateTime result = default(DateTime);
 		switch(period)
 		{
-		case BarAggregator.BarPeriod.Secondly:
-			result = new System.DateTime(e.Year, e.Month, e.Day, e.Hour, e.Minute, e.Second);
+		case BarPeriod.Secondly:
+			result = new DateTime(time.Year, time.Month, time.Day, time.Hour, time.Minute, time.Second);
 			break;
-		case BarAggregator.BarPeriod.Minutely:
-			result = new System.DateTime(e.Year, e.Month, e.Day, e.Hour, e.Minute, 0);
+		case BarPeriod.Minutely:
+			result = new DateTime(time.Year, time.Month, time.Day, time.Hour, time.Minute, 0);
 			break;
-		case BarAggregator.BarPeriod.Hourly:
-			result = new System.DateTime(e.Year, e.Month, e.Day, e.Hour, 0, 0);
+		case BarPeriod.Hourly:
+			result = new DateTime(time.Year, time.Month, time.Day, time.Hour, 0, 0);
 			break;
-		case BarAggregator.BarPeriod.Daily:
-			result = new System.DateTime(e.Year, e.Month, e.Day, 0, 0, 0);
+		case BarPeriod.Daily:
+			result = new DateTime(time.Year, time.Month, time.Day, 0, 0, 0);
 			break;
 		}
 		return result;
 	}
 
-	public System.DateTime OffsetTime(System.DateTime e, int count, BarAggregator.BarPeriod period)
+	public DateTime OffsetTime(DateTime time, int count, BarPeriod period)
 	{
-		System.DateTime result;
+		DateTime result;
 		switch(period)
 		{
-		case BarAggregator.BarPeriod.Secondly:
-			result = e.AddSeconds(count);
+		case BarPeriod.Secondly:
+			result = time.AddSeconds(count);
 			break;
-		case BarAggregator.BarPeriod.Minutely:
-			result = e.AddMinutes(count);
+		case BarPeriod.Minutely:
+			result = time.AddMinutes(count);
 			break;
-		case BarAggregator.BarPeriod.Hourly:
-			result = e.AddHours(count);
+		case BarPeriod.Hourly:
+			result = time.AddHours(count);
 			break;
-		case BarAggregator.BarPeriod.Daily:
-			result = e.AddDays(count);
+		case BarPeriod.Daily:
+			result = time.AddDays(count);
 			break;
 		default:
             throw new InvalidOperationException();
@@ -351,35 +318,30 @@ public partial class BarAggregator : UserControl
 	{
 		for(int i = 0; i < lastValues.Count; i++)
 		{
-			bool flag = lastValues[i].Symbol != symbol;
-			if(flag)
-			{
-			}
-			else
+			if(lastValues[i].Symbol == symbol)
 			{
 				lastValues[i].IsInitialized = isInitialized;
-				bool flag2 = lastValues[i].Value == value && lastValues[i].Ticks == ticks;
+				bool unchanged = lastValues[i].Value == value && lastValues[i].Ticks == ticks;
 				lastValues[i].Value = value;
 				lastValues[i].Ticks = ticks;
-				return flag2;
+				return unchanged;
 			}
 		}
-		lastValues.Add(new BarAggregator.LastValueState(symbol, value, ticks, isInitialized));
+		lastValues.Add(new LastValueState(symbol, value, ticks, isInitialized));
 		return false;
 	}
 
-    private static System.Collections.Generic.List<BarAggregator.Bar> SelectBars(BarAggregator.BarSubscription subscription)
+    private static List<Bar> SelectBars(BarSubscription subscription)
 	{
-		System.Collections.Generic.List<BarAggregator.Bar> result = subscription.Bars;
-		return result;
+		return subscription.Bars;
 	}
     private sealed class BarSubscription
     {
         public string Symbol;
-        public BarAggregator.BarPeriod Period;
+        public BarPeriod Period;
         public int Depth;
         public IAnalysisHost Source;
-        public System.Collections.Generic.List<BarAggregator.Bar> Bars;
+        public List<Bar> Bars;
         public bool IsActive;
     }
 }
