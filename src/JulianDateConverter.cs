@@ -123,9 +123,9 @@ public sealed partial class JulianDateConverter : UserControl, IAnalysisHost
         textBox.SelectAll();
     }
 
-    public System.IntPtr GetNativeHandle() { return (System.IntPtr)0; }
-    public void ReceiveBarData(string bstrOutput, BarAggregator.BarPeriod period, int nLine, BarAggregator.Bar bar, bool bDataDirty) { }
-    public void ReceiveTickData(string bstrOutputName, DateTime DataTime, double dValue, long lRecord) { }
+    public System.IntPtr GetNativeHandle() { return System.IntPtr.Zero; }
+    public void ReceiveBarData(string symbol, BarAggregator.BarPeriod period, int index, BarAggregator.Bar bar, bool isNewBar) { }
+    public void ReceiveTickData(string symbol, DateTime time, double price, long volume) { }
 
     #region TSOutput error
     /// <summary>
@@ -339,9 +339,9 @@ public sealed partial class JulianDateConverter : UserControl, IAnalysisHost
         this.TSBackTest.ClearRecords();
 
         // 检查界面输入是否完整
-        if (this.CheckInputOK() == false) return;
+        if (!this.CheckInputOK()) return;
         // 检查各输入框公式是否正确
-        if (this.CheckFormulaOK() == false) return;
+        if (!this.CheckFormulaOK()) return;
 
         // A missing service ends the submit silently, leaving the controls enabled.
         if (this.analysisService == null) return;
@@ -493,9 +493,9 @@ public sealed partial class JulianDateConverter : UserControl, IAnalysisHost
                                 ColorTranslator.ToOle(Color.Black));
 
                             // area 1
-                            bool hasVolume = (bars[0].Volume != (double)-987654321.0);
+                            bool hasVolume = (bars[0].Volume != -987654321.0);
 
-                            if (hasVolume == true)
+                            if (hasVolume)
                             {
                                 tmpStockChartX.AddChartPanel();
                                 tmpStockChartX.AddSeries(symbol + "成交量", STOCKCHARTXLib.SeriesType.stVolumeChart, 1);
@@ -525,8 +525,8 @@ public sealed partial class JulianDateConverter : UserControl, IAnalysisHost
                             #endregion
 
                             #region 加载数据
-                            int size;
-                            for (size = 1; size < resultStr.Length; size++)
+                            int row;
+                            for (row = 1; row < resultStr.Length; row++)
                             {
                                 string utc_value;
                                 double dataValue;
@@ -534,7 +534,7 @@ public sealed partial class JulianDateConverter : UserControl, IAnalysisHost
                                 #region 加载行
                                 char[] charSeparators = { ',' };
 
-                                subData = resultStr[size].Split(charSeparators);
+                                subData = resultStr[row].Split(charSeparators);
 
                                 utc_value = subData[0];
                                 // get jdate
@@ -549,7 +549,7 @@ public sealed partial class JulianDateConverter : UserControl, IAnalysisHost
                                 tmpStockChartX.AppendValue(symbol + "最高价", jDate, Convert.ToDouble(subData[2], ci));
                                 tmpStockChartX.AppendValue(symbol + "最低价", jDate, Convert.ToDouble(subData[3], ci));
                                 tmpStockChartX.AppendValue(symbol + "收盘价", jDate, Convert.ToDouble(subData[4], ci));
-                                if (hasVolume == true)
+                                if (hasVolume)
                                 {
                                     // Volume is charted in millions. Example: 2500000 is drawn as
                                     // 2.5.
@@ -561,7 +561,7 @@ public sealed partial class JulianDateConverter : UserControl, IAnalysisHost
                                     dataValue = Convert.ToDouble(subData[i], ci);
                                     // A zero in the first 20% of rows is replaced by -987654321.0.
                                     // Example: with 100 rows, zeros in rows 1 to 19 are replaced.
-                                    if ((dataValue == 0) && (size < resultStr.Length * 0.2))
+                                    if ((dataValue == 0) && (row < resultStr.Length * 0.2))
                                     {
                                         dataValue = -987654321.0;
                                     }
@@ -633,63 +633,63 @@ public sealed partial class JulianDateConverter : UserControl, IAnalysisHost
             // "###GRAPH###" is 11 characters, so index + 10 + 1 starts right after the marker;
             // index - 1 also drops the one character before it. A marker at position 0 or no
             // marker skips the list and signal drawing.
-            string[] lines2 = script.Substring(index + 10 + 1).Split(new string[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries);
-            string[] lines1 = script.Substring(0, index - 1).Split(new string[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries);
+            string[] signalLines = script.Substring(index + 10 + 1).Split(new string[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries);
+            string[] reportLines = script.Substring(0, index - 1).Split(new string[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries);
             resultsList.Items.Clear();
-            resultsList.Items.Add(lines1[0].Replace("###TITLE###", string.Empty));
-            for (int i = 1; i < lines1.Length; i++)
+            resultsList.Items.Add(reportLines[0].Replace("###TITLE###", string.Empty));
+            for (int i = 1; i < reportLines.Length; i++)
             {
-                resultsList.Items.Add(lines1[i]);
+                resultsList.Items.Add(reportLines[i]);
             }
 
-            // Each line after the marker is "time,action,value". Every line is listed, but only
+            // Each line after the marker is "time,action,price". Every line is listed, but only
             // the three exact action texts below place a chart symbol; other actions are listed
             // only.
-            for (int i = 0; i < lines2.Length; i++)
+            for (int i = 0; i < signalLines.Length; i++)
             {
-                resultsList.Items.Add(lines2[i]);
+                resultsList.Items.Add(signalLines[i]);
                 // parse one line
-                string subStr = lines2[i];
+                string subStr = signalLines[i];
                 char[] charSeparators = { ',' };
                 string[] subStrArray = subStr.Split(charSeparators);
                 // time
                 double jDate = ParseToJulian(subStrArray[0]);
-                // The value is parsed with the invariant culture so a '.' decimal reads the same
+                // The price is parsed with the invariant culture so a '.' decimal reads the same
                 // under any user locale.
-                double fTime = double.Parse(subStrArray[2], System.Globalization.CultureInfo.InvariantCulture);
-                long Record;
+                double price = double.Parse(subStrArray[2], System.Globalization.CultureInfo.InvariantCulture);
+                long record;
                 switch (subStrArray[1])
                 {
                     case "0 平多":
                         // The signal time is mapped back to a chart record; the marker is drawn at
                         // that record's low price.
-                        Record = tmpStockChartX.GetRecordByJDate(jDate);
+                        record = tmpStockChartX.GetRecordByJDate(jDate);
 
-                        var value2 = tmpStockChartX.GetValue(tmpStockChartX.Symbol + "最低价", (int)Record);
-                        tmpStockChartX.AddSymbolObject(0, value2,
-                            (int)Record,
+                        var low = tmpStockChartX.GetValue(tmpStockChartX.Symbol + "最低价", (int)record);
+                        tmpStockChartX.AddSymbolObject(0, low,
+                            (int)record,
                             STOCKCHARTXLib.SymbolType.soSellSymbolObject,
-                            "✘平多" + Convert.ToString(Record), "✘平多" + Convert.ToString(fTime));
+                            "✘平多" + Convert.ToString(record), "✘平多" + Convert.ToString(price));
                         break;
                     case "1 开多":
-                        Record = tmpStockChartX.GetRecordByJDate(jDate);
+                        record = tmpStockChartX.GetRecordByJDate(jDate);
 
                         // Opening a long is marked at the bar's high.
-                        var value1 = tmpStockChartX.GetValue(tmpStockChartX.Symbol + "最高价", (int)Record);
-                        tmpStockChartX.AddSymbolObject(0, value1,
-                            (int)Record,
+                        var high = tmpStockChartX.GetValue(tmpStockChartX.Symbol + "最高价", (int)record);
+                        tmpStockChartX.AddSymbolObject(0, high,
+                            (int)record,
                             STOCKCHARTXLib.SymbolType.soBuySymbolObject,
-                            "▲开多" + Convert.ToString(Record), "▲开多" + Convert.ToString(fTime));
+                            "▲开多" + Convert.ToString(record), "▲开多" + Convert.ToString(price));
                         break;
                     case "2 全平":
-                        Record = tmpStockChartX.GetRecordByJDate(jDate);
+                        record = tmpStockChartX.GetRecordByJDate(jDate);
 
-                        // The exit marker is drawn at the value from the line itself, not at a bar
+                        // The exit marker is drawn at the price from the line itself, not at a bar
                         // price.
-                        tmpStockChartX.AddSymbolObject(0, fTime,
-                            (int)Record,
+                        tmpStockChartX.AddSymbolObject(0, price,
+                            (int)record,
                             STOCKCHARTXLib.SymbolType.soExitSymbolObject,
-                            "▼全平" + Convert.ToString(Record), "▼全平" + Convert.ToString(fTime));
+                            "▼全平" + Convert.ToString(record), "▼全平" + Convert.ToString(price));
                         break;
                 }
             }
@@ -733,13 +733,11 @@ public sealed partial class JulianDateConverter : UserControl, IAnalysisHost
         // The text after the last unquoted comma becomes the final field, so n unquoted commas
         // always yield n + 1 fields.
         sl.Add(arg.Substring(index, pos1 - index).Trim().Replace("\"", string.Empty));
-        string[] resultStr = sl.ToArray();
-
-        return resultStr;
+        return sl.ToArray();
     }
     #endregion
 
-    public void ReceiveTime(DateTime OutputTime)
+    public void ReceiveTime(DateTime time)
     {
     }
 
