@@ -34,7 +34,7 @@ public sealed partial class OrdersView : UserControl, IOrdersView
     private readonly OrdersPresenter _ordersPresenter;
     private readonly AsyncOperation _asyncOperation;
     private readonly HostContext _frmMain;
-    private readonly AnalysisService _spotInfo;
+    private readonly AnalysisService _analysisService;
     int rowIndex_toolstrip;
     string responseStatus;
     double totalprofit;
@@ -47,7 +47,7 @@ public sealed partial class OrdersView : UserControl, IOrdersView
     #endregion Class Data Members Declaration
 
     #region Class Constructor
-    public OrdersView(HostContext frmMain, AnalysisService spotinfo)
+    public OrdersView(HostContext frmMain, AnalysisService analysisService)
     {
         InitializeComponent();
         OrdersGrid.ColumnHeadersDefaultCellStyle.BackColor = ColorTranslator.FromHtml("#919298");
@@ -60,7 +60,7 @@ public sealed partial class OrdersView : UserControl, IOrdersView
         _asyncOperation = AsyncOperationManager.CreateOperation(null);
 
         _frmMain = frmMain;
-        _spotInfo = spotinfo;
+        _analysisService = analysisService;
 
         LoadOrders(string.Empty, string.Empty);
         function_AutoPopulate_Everything_onTimer();
@@ -312,7 +312,7 @@ public sealed partial class OrdersView : UserControl, IOrdersView
 
             decimal currentPrice = NumberParser.ToDecimal(row.Cells[StringTable.Get(1932583208)].Value);
             decimal price = NumberParser.ToDecimal(row.Cells[StringTable.Get(1932583246)].Value);
-            int quantity = (int)Math.Round((double)NumberParser.ToNumber(row.Cells[StringTable.Get(1932583089)].Value));
+            int quantity = (int)Math.Round(NumberParser.ToNumber(row.Cells[StringTable.Get(1932583089)].Value));
             double profit = (double)(currentPrice - price) * quantity;
             if (Convert.ToString(row.Cells[StringTable.Get(1932583071)].Value) != StringTable.Get(1932584477))
                 profit = -profit;
@@ -364,7 +364,7 @@ public sealed partial class OrdersView : UserControl, IOrdersView
         foreach (DataGridViewRow row in OrdersGrid.Rows)
         {
             string symbol = Convert.ToString(row.Cells["Symbol"].Value);
-            BuySell side = row.Cells[StringTable.Get(1932583071)].Value.ToString() == StringTable.Get(1932584477) ? (BuySell)0 : (BuySell)1;
+            BuySell side = row.Cells[StringTable.Get(1932583071)].Value.ToString() == StringTable.Get(1932584477) ? BuySell.Bid : BuySell.Ask;
             OrderEnums.OrderStatus status = OrderEnums.ParseStatus(Convert.ToString(row.Cells[StringTable.Get(1932590109)].Value));
 
             if (status != OrderEnums.OrderStatus.Canceled && status != OrderEnums.OrderStatus.Closed)
@@ -376,7 +376,7 @@ public sealed partial class OrdersView : UserControl, IOrdersView
 
     public double GetPositionValue(string symbol)
     {
-        return _spotInfo.GetPosition(symbol).Amount;
+        return _analysisService.GetPosition(symbol).Amount;
     }
 
     public double GetQuoteValue(string symbol)
@@ -573,15 +573,13 @@ public sealed partial class OrdersView : UserControl, IOrdersView
     private void function_toggle_elements(bool checker)
     {
 
-        Control control;
         if (OrdersGrid.Rows.Count > 0)
         {
             OrdersGrid.Rows[0].Selected = false;
         }
 
-        foreach (Control item in this.MainPanel.Controls)
+        foreach (Control control in this.MainPanel.Controls)
         {
-            control = item;
             if (control.Name != "nGrouper1" && control.Name != "dGridOrders")
             {
                 control.Enabled = checker;
@@ -711,10 +709,10 @@ public sealed partial class OrdersView : UserControl, IOrdersView
     {
         try
         {
-            if (_frmMain == null || _spotInfo == null)
+            if (_frmMain == null || _analysisService == null)
                 return;
 
-            if (!_frmMain.IsConnected || !_spotInfo.IsActive || !_frmMain.IsSessionValid)
+            if (!_frmMain.IsConnected || !_analysisService.IsActive || !_frmMain.IsSessionValid)
             {
                 MessageBox.Show(StringTable.Get(1932590807), StringTable.Get(1932580942), MessageBoxButtons.OK, MessageBoxIcon.Hand);
                 return;
@@ -729,7 +727,7 @@ public sealed partial class OrdersView : UserControl, IOrdersView
                 dialog.SetPrice(Convert.ToDecimal(OrdersGrid.SelectedRows[0].Cells[StringTable.Get(1932583246)].Value));
                 dialog.SetIsBuy(Convert.ToString(OrdersGrid.SelectedRows[0].Cells[StringTable.Get(1932583071)].Value) == StringTable.Get(1932584659));
                 dialog.SetTicketId(Convert.ToInt32(OrdersGrid.SelectedRows[0].Cells[StringTable.Get(1932583122)].Value));
-                dialog.SetTradeType((TradeType)3);
+                dialog.SetTradeType(TradeType.Fx5Trading);
 
                 if (dialog.ShowDialog() == DialogResult.Cancel)
                     return;
@@ -763,10 +761,10 @@ public sealed partial class OrdersView : UserControl, IOrdersView
     {
         try
         {
-            if (_frmMain == null || _spotInfo == null)
+            if (_frmMain == null || _analysisService == null)
                 return;
 
-            if (!_frmMain.IsConnected || !_spotInfo.IsActive || !_frmMain.IsSessionValid)
+            if (!_frmMain.IsConnected || !_analysisService.IsActive || !_frmMain.IsSessionValid)
             {
                 MessageBox.Show(StringTable.Get(1932590807), StringTable.Get(1932580942), MessageBoxButtons.OK, MessageBoxIcon.Hand);
                 return;
@@ -781,7 +779,7 @@ public sealed partial class OrdersView : UserControl, IOrdersView
                 dialog.SetPrice(Convert.ToDecimal(OrdersGrid.SelectedRows[0].Cells[StringTable.Get(1932583246)].Value));
                 dialog.SetIsBuy(Convert.ToString(OrdersGrid.SelectedRows[0].Cells[StringTable.Get(1932583071)].Value) == StringTable.Get(1932584659));
                 dialog.SetTicketId(Convert.ToInt32(OrdersGrid.SelectedRows[0].Cells[StringTable.Get(1932583122)].Value));
-                dialog.SetTradeType((TradeType)3);
+                dialog.SetTradeType(TradeType.Fx5Trading);
 
                 if (dialog.ShowDialog() == DialogResult.Cancel)
                     return;
@@ -799,10 +797,10 @@ public sealed partial class OrdersView : UserControl, IOrdersView
     {
         try
         {
-            if (_frmMain == null || _spotInfo == null)
+            if (_frmMain == null || _analysisService == null)
                 return;
 
-            if (!_frmMain.IsConnected || !_spotInfo.IsActive || !_frmMain.IsSessionValid)
+            if (!_frmMain.IsConnected || !_analysisService.IsActive || !_frmMain.IsSessionValid)
             {
                 MessageBox.Show(StringTable.Get(1932590807), StringTable.Get(1932580942), MessageBoxButtons.OK, MessageBoxIcon.Hand);
                 return;
@@ -817,7 +815,7 @@ public sealed partial class OrdersView : UserControl, IOrdersView
                 form.SetPrice(Convert.ToDecimal(OrdersGrid.SelectedRows[0].Cells[StringTable.Get(1932583246)].Value));
                 form.SetIsBuy(Convert.ToString(OrdersGrid.SelectedRows[0].Cells[StringTable.Get(1932583071)].Value).ToLower() == StringTable.Get(1932590822));
                 form.SetTicketId(Convert.ToInt32(OrdersGrid.SelectedRows[0].Cells[StringTable.Get(1932583122)].Value));
-                form.SetTradeType((TradeType)4);
+                form.SetTradeType(TradeType.ChangeStopLossTakeProfit);
 
                 if (form.ShowDialog() == DialogResult.Cancel)
                     return;
@@ -835,10 +833,10 @@ public sealed partial class OrdersView : UserControl, IOrdersView
     {
         try
         {
-            if (_frmMain == null || _spotInfo == null)
+            if (_frmMain == null || _analysisService == null)
                 return;
 
-            if (!_frmMain.IsConnected || !_spotInfo.IsActive || !_frmMain.IsSessionValid)
+            if (!_frmMain.IsConnected || !_analysisService.IsActive || !_frmMain.IsSessionValid)
             {
                 MessageBox.Show(StringTable.Get(1932590807), StringTable.Get(1932580942), MessageBoxButtons.OK, MessageBoxIcon.Hand);
                 return;
@@ -853,9 +851,9 @@ public sealed partial class OrdersView : UserControl, IOrdersView
             orderInfo.Symbol = AppHelper.ToMomsSymbol(Convert.ToString(OrdersGrid.SelectedRows[0].Cells["Symbol"].Value));
             orderInfo.Quantity = Convert.ToInt32(OrdersGrid.SelectedRows[0].Cells[StringTable.Get(1932583089)].Value);
             orderInfo.Price = Convert.ToDecimal(OrdersGrid.SelectedRows[0].Cells[StringTable.Get(1932583246)].Value);
-            orderInfo.OrderType = Convert.ToString(OrdersGrid.SelectedRows[0].Cells[StringTable.Get(1932583071)].Value).ToLower() == StringTable.Get(1932590722) ? (BuySell)1 : (BuySell)0;
+            orderInfo.OrderType = Convert.ToString(OrdersGrid.SelectedRows[0].Cells[StringTable.Get(1932583071)].Value).ToLower() == StringTable.Get(1932590722) ? BuySell.Ask : BuySell.Bid;
             orderInfo.TicketId = Convert.ToInt32(OrdersGrid.SelectedRows[0].Cells[StringTable.Get(1932583122)].Value);
-            orderInfo.OrderTypeReal = (TradeType)4;
+            orderInfo.OrderTypeReal = TradeType.ChangeStopLossTakeProfit;
             orderInfo.AcceptedAd = DateTime.Now;
             orderInfo.TP = Convert.ToDecimal(OrdersGrid.SelectedRows[0].Cells[StringTable.Get(1932583295)].Value);
             orderInfo.SL = 0M;
@@ -871,10 +869,10 @@ public sealed partial class OrdersView : UserControl, IOrdersView
     {
         try
         {
-            if (_frmMain == null || _spotInfo == null)
+            if (_frmMain == null || _analysisService == null)
                 return;
 
-            if (!_frmMain.IsConnected || !_spotInfo.IsActive || !_frmMain.IsSessionValid)
+            if (!_frmMain.IsConnected || !_analysisService.IsActive || !_frmMain.IsSessionValid)
             {
                 MessageBox.Show(StringTable.Get(1932590807), StringTable.Get(1932580942), MessageBoxButtons.OK, MessageBoxIcon.Hand);
                 return;
@@ -889,9 +887,9 @@ public sealed partial class OrdersView : UserControl, IOrdersView
             orderInfo.Symbol = AppHelper.ToMomsSymbol(Convert.ToString(OrdersGrid.SelectedRows[0].Cells["Symbol"].Value));
             orderInfo.Quantity = Convert.ToInt32(OrdersGrid.SelectedRows[0].Cells[StringTable.Get(1932583089)].Value);
             orderInfo.Price = Convert.ToDecimal(OrdersGrid.SelectedRows[0].Cells[StringTable.Get(1932583246)].Value);
-            orderInfo.OrderType = Convert.ToString(OrdersGrid.SelectedRows[0].Cells[StringTable.Get(1932583071)].Value).ToLower() == StringTable.Get(1932590722) ? (BuySell)1 : (BuySell)0;
+            orderInfo.OrderType = Convert.ToString(OrdersGrid.SelectedRows[0].Cells[StringTable.Get(1932583071)].Value).ToLower() == StringTable.Get(1932590722) ? BuySell.Ask : BuySell.Bid;
             orderInfo.TicketId = Convert.ToInt32(OrdersGrid.SelectedRows[0].Cells[StringTable.Get(1932583122)].Value);
-            orderInfo.OrderTypeReal = (TradeType)4;
+            orderInfo.OrderTypeReal = TradeType.ChangeStopLossTakeProfit;
             orderInfo.SL = Convert.ToDecimal(OrdersGrid.SelectedRows[0].Cells[StringTable.Get(1932583265)].Value);
             orderInfo.TP = 0M;
             orderInfo.AcceptedAd = DateTime.Now;
