@@ -24,17 +24,17 @@ public sealed class AlertSetupControl : UserControl, IAnalysisHost
     internal NComboBox SourceCombo;
     internal Label SourceLabel;
     internal NGrouper ModeGroup;
-    internal NRadioButton ModeRadioA;
-    internal NRadioButton ModeRadioB;
-    internal NRadioButton ModeRadioC;
-    internal NRadioButton ModeRadioD;
+    internal NRadioButton GoodTillDateRadio;
+    internal NRadioButton ImmediateOrCancelRadio;
+    internal NRadioButton GoodTillCancelRadio;
+    internal NRadioButton DayRadio;
     internal NGrouper StopGroup;
     internal NTextBox StopValueBox;
     internal Label StopValueLabel;
-    internal NRadioButton StopRadioA;
-    internal NRadioButton StopRadioB;
-    internal NRadioButton StopRadioC;
-    internal NRadioButton StopRadioD;
+    internal NRadioButton StopLimitRadio;
+    internal NRadioButton LimitRadio;
+    internal NRadioButton StopRadio;
+    internal NRadioButton MarketRadio;
     internal NTextBox ThirdScriptBox;
     internal NTabPage FourthScriptPage;
     internal NTextBox FourthScriptBox;
@@ -77,10 +77,10 @@ public sealed class AlertSetupControl : UserControl, IAnalysisHost
     private readonly AnalysisService analysisService;
     private TradeSession session;
 
-    private readonly Alert alert_data_pcr = new Alert();
-    private readonly Alert alert_data_onb = new Alert();
-    private readonly Alert alert_data_tn = new Alert();
-    private readonly Alert alert_data_auto = new Alert();
+    private readonly Alert longAlert = new Alert();
+    private readonly Alert shortAlert = new Alert();
+    private readonly Alert closeLongAlert = new Alert();
+    private readonly Alert closeShortAlert = new Alert();
 
     private readonly M4.modulusfe.platform.Service adapterService;
 
@@ -104,10 +104,10 @@ public sealed class AlertSetupControl : UserControl, IAnalysisHost
         this.host = host;
         this.analysisService = analysisService;
         this.adapterService = adapterService;
-        alert_data_pcr.AlertRaised += alertName => OnLongSignal(this.SymbolBox.Text, alertName);
-        alert_data_onb.AlertRaised += alertName => OnShortSignal(this.SymbolBox.Text, alertName);
-        alert_data_tn.AlertRaised += alertName => OnCloseLongSignal(this.SymbolBox.Text, alertName);
-        alert_data_auto.AlertRaised += alertName => OnCloseShortSignal(this.SymbolBox.Text, alertName);
+        longAlert.AlertRaised += alertName => OnLongSignal(this.SymbolBox.Text, alertName);
+        shortAlert.AlertRaised += alertName => OnShortSignal(this.SymbolBox.Text, alertName);
+        closeLongAlert.AlertRaised += alertName => OnCloseLongSignal(this.SymbolBox.Text, alertName);
+        closeShortAlert.AlertRaised += alertName => OnCloseShortSignal(this.SymbolBox.Text, alertName);
     }
 
     protected override void Dispose(bool disposing)
@@ -136,17 +136,17 @@ public sealed class AlertSetupControl : UserControl, IAnalysisHost
         this.SourceCombo = new NComboBox();
         this.SourceLabel = new Label();
         this.ModeGroup = new NGrouper();
-        this.ModeRadioA = new NRadioButton();
-        this.ModeRadioB = new NRadioButton();
-        this.ModeRadioC = new NRadioButton();
-        this.ModeRadioD = new NRadioButton();
+        this.GoodTillDateRadio = new NRadioButton();
+        this.ImmediateOrCancelRadio = new NRadioButton();
+        this.GoodTillCancelRadio = new NRadioButton();
+        this.DayRadio = new NRadioButton();
         this.StopGroup = new NGrouper();
         this.StopValueBox = new NTextBox();
         this.StopValueLabel = new Label();
-        this.StopRadioA = new NRadioButton();
-        this.StopRadioB = new NRadioButton();
-        this.StopRadioC = new NRadioButton();
-        this.StopRadioD = new NRadioButton();
+        this.StopLimitRadio = new NRadioButton();
+        this.LimitRadio = new NRadioButton();
+        this.StopRadio = new NRadioButton();
+        this.MarketRadio = new NRadioButton();
         this.ThirdScriptBox = new NTextBox();
         this.FourthScriptPage = new NTabPage();
         this.FourthScriptBox = new NTextBox();
@@ -311,10 +311,10 @@ public sealed class AlertSetupControl : UserControl, IAnalysisHost
         // 
         // ModeGroup
         // 
-        this.ModeGroup.Controls.Add(this.ModeRadioA);
-        this.ModeGroup.Controls.Add(this.ModeRadioB);
-        this.ModeGroup.Controls.Add(this.ModeRadioC);
-        this.ModeGroup.Controls.Add(this.ModeRadioD);
+        this.ModeGroup.Controls.Add(this.GoodTillDateRadio);
+        this.ModeGroup.Controls.Add(this.ImmediateOrCancelRadio);
+        this.ModeGroup.Controls.Add(this.GoodTillCancelRadio);
+        this.ModeGroup.Controls.Add(this.DayRadio);
         this.ModeGroup.FooterItem.ContentAlign = ContentAlignment.MiddleRight;
         this.ModeGroup.FooterItem.Text = StringTable.Get(1932576961);
         this.ModeGroup.FooterItem.Visible = false;
@@ -326,72 +326,72 @@ public sealed class AlertSetupControl : UserControl, IAnalysisHost
         this.ModeGroup.TabIndex = 25;
         this.ModeGroup.Text = StringTable.Get(1932577222);
         // 
-        // ModeRadioA
+        // GoodTillDateRadio
         // 
-        this.ModeRadioA.AutoSize = true;
-        this.ModeRadioA.ButtonProperties.BorderOffset = 2;
-        this.ModeRadioA.Location = new Point(92, 58);
-        this.ModeRadioA.Name = StringTable.Get(1932577255);
-        this.ModeRadioA.Palette.Scheme = ColorScheme.WindowsDefault;
-        this.ModeRadioA.Size = new Size(108, 17);
-        this.ModeRadioA.TabIndex = 29;
-        this.ModeRadioA.Text = StringTable.Get(1932577265);
-        this.ModeRadioA.TransparentBackground = true;
-        this.ModeRadioA.UseVisualStyleBackColor = false;
-        this.ModeRadioA.CheckedChanged += new EventHandler(this.ModeRadioA_CheckedChanged);
+        this.GoodTillDateRadio.AutoSize = true;
+        this.GoodTillDateRadio.ButtonProperties.BorderOffset = 2;
+        this.GoodTillDateRadio.Location = new Point(92, 58);
+        this.GoodTillDateRadio.Name = StringTable.Get(1932577255);
+        this.GoodTillDateRadio.Palette.Scheme = ColorScheme.WindowsDefault;
+        this.GoodTillDateRadio.Size = new Size(108, 17);
+        this.GoodTillDateRadio.TabIndex = 29;
+        this.GoodTillDateRadio.Text = StringTable.Get(1932577265);
+        this.GoodTillDateRadio.TransparentBackground = true;
+        this.GoodTillDateRadio.UseVisualStyleBackColor = false;
+        this.GoodTillDateRadio.CheckedChanged += new EventHandler(this.GoodTillDateRadio_CheckedChanged);
         // 
-        // ModeRadioB
+        // ImmediateOrCancelRadio
         // 
-        this.ModeRadioB.AutoSize = true;
-        this.ModeRadioB.ButtonProperties.BorderOffset = 2;
-        this.ModeRadioB.Location = new Point(13, 59);
-        this.ModeRadioB.Name = StringTable.Get(1932577166);
-        this.ModeRadioB.Palette.Scheme = ColorScheme.WindowsDefault;
-        this.ModeRadioB.Size = new Size(47, 17);
-        this.ModeRadioB.TabIndex = 28;
-        this.ModeRadioB.Text = StringTable.Get(1932577181);
-        this.ModeRadioB.TransparentBackground = true;
-        this.ModeRadioB.UseVisualStyleBackColor = false;
-        this.ModeRadioB.CheckedChanged += new EventHandler(this.ModeRadioB_CheckedChanged);
+        this.ImmediateOrCancelRadio.AutoSize = true;
+        this.ImmediateOrCancelRadio.ButtonProperties.BorderOffset = 2;
+        this.ImmediateOrCancelRadio.Location = new Point(13, 59);
+        this.ImmediateOrCancelRadio.Name = StringTable.Get(1932577166);
+        this.ImmediateOrCancelRadio.Palette.Scheme = ColorScheme.WindowsDefault;
+        this.ImmediateOrCancelRadio.Size = new Size(47, 17);
+        this.ImmediateOrCancelRadio.TabIndex = 28;
+        this.ImmediateOrCancelRadio.Text = StringTable.Get(1932577181);
+        this.ImmediateOrCancelRadio.TransparentBackground = true;
+        this.ImmediateOrCancelRadio.UseVisualStyleBackColor = false;
+        this.ImmediateOrCancelRadio.CheckedChanged += new EventHandler(this.ImmediateOrCancelRadio_CheckedChanged);
         // 
-        // ModeRadioC
+        // GoodTillCancelRadio
         // 
-        this.ModeRadioC.AutoSize = true;
-        this.ModeRadioC.ButtonProperties.BorderOffset = 2;
-        this.ModeRadioC.Location = new Point(92, 31);
-        this.ModeRadioC.Name = StringTable.Get(1932577191);
-        this.ModeRadioC.Palette.Scheme = ColorScheme.WindowsDefault;
-        this.ModeRadioC.Size = new Size(105, 17);
-        this.ModeRadioC.TabIndex = 27;
-        this.ModeRadioC.Text = StringTable.Get(1932577201);
-        this.ModeRadioC.TransparentBackground = true;
-        this.ModeRadioC.UseVisualStyleBackColor = false;
-        this.ModeRadioC.CheckedChanged += new EventHandler(this.ModeRadioC_CheckedChanged);
+        this.GoodTillCancelRadio.AutoSize = true;
+        this.GoodTillCancelRadio.ButtonProperties.BorderOffset = 2;
+        this.GoodTillCancelRadio.Location = new Point(92, 31);
+        this.GoodTillCancelRadio.Name = StringTable.Get(1932577191);
+        this.GoodTillCancelRadio.Palette.Scheme = ColorScheme.WindowsDefault;
+        this.GoodTillCancelRadio.Size = new Size(105, 17);
+        this.GoodTillCancelRadio.TabIndex = 27;
+        this.GoodTillCancelRadio.Text = StringTable.Get(1932577201);
+        this.GoodTillCancelRadio.TransparentBackground = true;
+        this.GoodTillCancelRadio.UseVisualStyleBackColor = false;
+        this.GoodTillCancelRadio.CheckedChanged += new EventHandler(this.GoodTillCancelRadio_CheckedChanged);
         // 
-        // ModeRadioD
+        // DayRadio
         // 
-        this.ModeRadioD.AutoSize = true;
-        this.ModeRadioD.ButtonProperties.BorderOffset = 2;
-        this.ModeRadioD.Checked = true;
-        this.ModeRadioD.Location = new Point(13, 31);
-        this.ModeRadioD.Name = StringTable.Get(1932577358);
-        this.ModeRadioD.Palette.Scheme = ColorScheme.WindowsDefault;
-        this.ModeRadioD.Size = new Size(44, 17);
-        this.ModeRadioD.TabIndex = 26;
-        this.ModeRadioD.TabStop = true;
-        this.ModeRadioD.Text = StringTable.Get(1932577373);
-        this.ModeRadioD.TransparentBackground = true;
-        this.ModeRadioD.UseVisualStyleBackColor = false;
-        this.ModeRadioD.CheckedChanged += new EventHandler(this.ModeRadioD_CheckedChanged);
+        this.DayRadio.AutoSize = true;
+        this.DayRadio.ButtonProperties.BorderOffset = 2;
+        this.DayRadio.Checked = true;
+        this.DayRadio.Location = new Point(13, 31);
+        this.DayRadio.Name = StringTable.Get(1932577358);
+        this.DayRadio.Palette.Scheme = ColorScheme.WindowsDefault;
+        this.DayRadio.Size = new Size(44, 17);
+        this.DayRadio.TabIndex = 26;
+        this.DayRadio.TabStop = true;
+        this.DayRadio.Text = StringTable.Get(1932577373);
+        this.DayRadio.TransparentBackground = true;
+        this.DayRadio.UseVisualStyleBackColor = false;
+        this.DayRadio.CheckedChanged += new EventHandler(this.DayRadio_CheckedChanged);
         // 
         // StopGroup
         // 
         this.StopGroup.Controls.Add(this.StopValueBox);
         this.StopGroup.Controls.Add(this.StopValueLabel);
-        this.StopGroup.Controls.Add(this.StopRadioA);
-        this.StopGroup.Controls.Add(this.StopRadioB);
-        this.StopGroup.Controls.Add(this.StopRadioC);
-        this.StopGroup.Controls.Add(this.StopRadioD);
+        this.StopGroup.Controls.Add(this.StopLimitRadio);
+        this.StopGroup.Controls.Add(this.LimitRadio);
+        this.StopGroup.Controls.Add(this.StopRadio);
+        this.StopGroup.Controls.Add(this.MarketRadio);
         this.StopGroup.FooterItem.ContentAlign = ContentAlignment.MiddleRight;
         this.StopGroup.FooterItem.Text = StringTable.Get(1932576961);
         this.StopGroup.FooterItem.Visible = false;
@@ -422,63 +422,63 @@ public sealed class AlertSetupControl : UserControl, IAnalysisHost
         this.StopValueLabel.TabIndex = 45;
         this.StopValueLabel.Text = StringTable.Get(1932577314);
         // 
-        // StopRadioA
+        // StopLimitRadio
         // 
-        this.StopRadioA.AutoSize = true;
-        this.StopRadioA.ButtonProperties.BorderOffset = 2;
-        this.StopRadioA.Location = new Point(118, 59);
-        this.StopRadioA.Name = StringTable.Get(1932577477);
-        this.StopRadioA.Palette.Scheme = ColorScheme.WindowsDefault;
-        this.StopRadioA.Size = new Size(71, 17);
-        this.StopRadioA.TabIndex = 23;
-        this.StopRadioA.Text = StringTable.Get(1932577494);
-        this.StopRadioA.TransparentBackground = true;
-        this.StopRadioA.UseVisualStyleBackColor = false;
-        this.StopRadioA.CheckedChanged += new EventHandler(this.StopRadioA_CheckedChanged);
+        this.StopLimitRadio.AutoSize = true;
+        this.StopLimitRadio.ButtonProperties.BorderOffset = 2;
+        this.StopLimitRadio.Location = new Point(118, 59);
+        this.StopLimitRadio.Name = StringTable.Get(1932577477);
+        this.StopLimitRadio.Palette.Scheme = ColorScheme.WindowsDefault;
+        this.StopLimitRadio.Size = new Size(71, 17);
+        this.StopLimitRadio.TabIndex = 23;
+        this.StopLimitRadio.Text = StringTable.Get(1932577494);
+        this.StopLimitRadio.TransparentBackground = true;
+        this.StopLimitRadio.UseVisualStyleBackColor = false;
+        this.StopLimitRadio.CheckedChanged += new EventHandler(this.StopLimitRadio_CheckedChanged);
         // 
-        // StopRadioB
+        // LimitRadio
         // 
-        this.StopRadioB.AutoSize = true;
-        this.StopRadioB.ButtonProperties.BorderOffset = 2;
-        this.StopRadioB.Location = new Point(118, 32);
-        this.StopRadioB.Name = StringTable.Get(1932577505);
-        this.StopRadioB.Palette.Scheme = ColorScheme.WindowsDefault;
-        this.StopRadioB.Size = new Size(46, 17);
-        this.StopRadioB.TabIndex = 21;
-        this.StopRadioB.Text = StringTable.Get(1932577526);
-        this.StopRadioB.TransparentBackground = true;
-        this.StopRadioB.UseVisualStyleBackColor = false;
-        this.StopRadioB.CheckedChanged += new EventHandler(this.StopRadioB_CheckedChanged);
+        this.LimitRadio.AutoSize = true;
+        this.LimitRadio.ButtonProperties.BorderOffset = 2;
+        this.LimitRadio.Location = new Point(118, 32);
+        this.LimitRadio.Name = StringTable.Get(1932577505);
+        this.LimitRadio.Palette.Scheme = ColorScheme.WindowsDefault;
+        this.LimitRadio.Size = new Size(46, 17);
+        this.LimitRadio.TabIndex = 21;
+        this.LimitRadio.Text = StringTable.Get(1932577526);
+        this.LimitRadio.TransparentBackground = true;
+        this.LimitRadio.UseVisualStyleBackColor = false;
+        this.LimitRadio.CheckedChanged += new EventHandler(this.LimitRadio_CheckedChanged);
         // 
-        // StopRadioC
+        // StopRadio
         // 
-        this.StopRadioC.AutoSize = true;
-        this.StopRadioC.ButtonProperties.BorderOffset = 2;
-        this.StopRadioC.Location = new Point(9, 58);
-        this.StopRadioC.Name = StringTable.Get(1932577530);
-        this.StopRadioC.Palette.Scheme = ColorScheme.WindowsDefault;
-        this.StopRadioC.Size = new Size(83, 17);
-        this.StopRadioC.TabIndex = 22;
-        this.StopRadioC.Text = StringTable.Get(1932577430);
-        this.StopRadioC.TransparentBackground = true;
-        this.StopRadioC.UseVisualStyleBackColor = false;
-        this.StopRadioC.CheckedChanged += new EventHandler(this.StopRadioC_CheckedChanged);
+        this.StopRadio.AutoSize = true;
+        this.StopRadio.ButtonProperties.BorderOffset = 2;
+        this.StopRadio.Location = new Point(9, 58);
+        this.StopRadio.Name = StringTable.Get(1932577530);
+        this.StopRadio.Palette.Scheme = ColorScheme.WindowsDefault;
+        this.StopRadio.Size = new Size(83, 17);
+        this.StopRadio.TabIndex = 22;
+        this.StopRadio.Text = StringTable.Get(1932577430);
+        this.StopRadio.TransparentBackground = true;
+        this.StopRadio.UseVisualStyleBackColor = false;
+        this.StopRadio.CheckedChanged += new EventHandler(this.StopRadio_CheckedChanged);
         // 
-        // StopRadioD
+        // MarketRadio
         // 
-        this.StopRadioD.AutoSize = true;
-        this.StopRadioD.ButtonProperties.BorderOffset = 2;
-        this.StopRadioD.Checked = true;
-        this.StopRadioD.Location = new Point(9, 31);
-        this.StopRadioD.Name = StringTable.Get(1932577440);
-        this.StopRadioD.Palette.Scheme = ColorScheme.WindowsDefault;
-        this.StopRadioD.Size = new Size(58, 17);
-        this.StopRadioD.TabIndex = 20;
-        this.StopRadioD.TabStop = true;
-        this.StopRadioD.Text = StringTable.Get(1932577456);
-        this.StopRadioD.TransparentBackground = true;
-        this.StopRadioD.UseVisualStyleBackColor = false;
-        this.StopRadioD.CheckedChanged += new EventHandler(this.StopRadioD_CheckedChanged);
+        this.MarketRadio.AutoSize = true;
+        this.MarketRadio.ButtonProperties.BorderOffset = 2;
+        this.MarketRadio.Checked = true;
+        this.MarketRadio.Location = new Point(9, 31);
+        this.MarketRadio.Name = StringTable.Get(1932577440);
+        this.MarketRadio.Palette.Scheme = ColorScheme.WindowsDefault;
+        this.MarketRadio.Size = new Size(58, 17);
+        this.MarketRadio.TabIndex = 20;
+        this.MarketRadio.TabStop = true;
+        this.MarketRadio.Text = StringTable.Get(1932577456);
+        this.MarketRadio.TransparentBackground = true;
+        this.MarketRadio.UseVisualStyleBackColor = false;
+        this.MarketRadio.CheckedChanged += new EventHandler(this.MarketRadio_CheckedChanged);
         // 
         // ThirdScriptBox
         // 
@@ -1042,22 +1042,22 @@ public sealed class AlertSetupControl : UserControl, IAnalysisHost
         modified = true;
     }
 
-    private void StopRadioD_CheckedChanged(object sender, EventArgs e)
+    private void MarketRadio_CheckedChanged(object sender, EventArgs e)
     {
         modified = true;
     }
 
-    private void StopRadioC_CheckedChanged(object sender, EventArgs e)
+    private void StopRadio_CheckedChanged(object sender, EventArgs e)
     {
         modified = true;
     }
 
-    private void StopRadioB_CheckedChanged(object sender, EventArgs e)
+    private void LimitRadio_CheckedChanged(object sender, EventArgs e)
     {
         modified = true;
     }
 
-    private void StopRadioA_CheckedChanged(object sender, EventArgs e)
+    private void StopLimitRadio_CheckedChanged(object sender, EventArgs e)
     {
         modified = true;
     }
@@ -1067,22 +1067,22 @@ public sealed class AlertSetupControl : UserControl, IAnalysisHost
         modified = true;
     }
 
-    private void ModeRadioD_CheckedChanged(object sender, EventArgs e)
+    private void DayRadio_CheckedChanged(object sender, EventArgs e)
     {
         modified = true;
     }
 
-    private void ModeRadioB_CheckedChanged(object sender, EventArgs e)
+    private void ImmediateOrCancelRadio_CheckedChanged(object sender, EventArgs e)
     {
         modified = true;
     }
 
-    private void ModeRadioC_CheckedChanged(object sender, EventArgs e)
+    private void GoodTillCancelRadio_CheckedChanged(object sender, EventArgs e)
     {
         modified = true;
     }
 
-    private void ModeRadioA_CheckedChanged(object sender, EventArgs e)
+    private void GoodTillDateRadio_CheckedChanged(object sender, EventArgs e)
     {
         modified = true;
     }
@@ -1291,15 +1291,15 @@ public sealed class AlertSetupControl : UserControl, IAnalysisHost
             this.PrimaryTextBox.Text, separator,
             this.PrimaryCombo.Text, separator,
             this.CountUpDown.Text, separator,
-            this.StopRadioD.Checked, separator,
-            this.StopRadioC.Checked, separator,
-            this.StopRadioB.Checked, separator,
-            this.StopRadioA.Checked, separator,
+            this.MarketRadio.Checked, separator,
+            this.StopRadio.Checked, separator,
+            this.LimitRadio.Checked, separator,
+            this.StopLimitRadio.Checked, separator,
             this.StopValueBox.Text, separator,
-            this.ModeRadioD.Checked, separator,
-            this.ModeRadioB.Checked, separator,
-            this.ModeRadioC.Checked, separator,
-            this.ModeRadioA.Checked, separator,
+            this.DayRadio.Checked, separator,
+            this.ImmediateOrCancelRadio.Checked, separator,
+            this.GoodTillCancelRadio.Checked, separator,
+            this.GoodTillDateRadio.Checked, separator,
             this.StartButton.Text
         };
         // Booleans are concatenated as "True" or "False", which is the form Convert.ToBoolean
@@ -1461,15 +1461,15 @@ public sealed class AlertSetupControl : UserControl, IAnalysisHost
         this.PrimaryTextBox.Text = fields[10];
         SelectItemByText(this.PrimaryCombo, fields[11]);
         this.CountUpDown.Text = fields[12];
-        this.StopRadioD.Checked = Convert.ToBoolean(fields[13]);
-        this.StopRadioC.Checked = Convert.ToBoolean(fields[14]);
-        this.StopRadioB.Checked = Convert.ToBoolean(fields[15]);
-        this.StopRadioA.Checked = Convert.ToBoolean(fields[16]);
+        this.MarketRadio.Checked = Convert.ToBoolean(fields[13]);
+        this.StopRadio.Checked = Convert.ToBoolean(fields[14]);
+        this.LimitRadio.Checked = Convert.ToBoolean(fields[15]);
+        this.StopLimitRadio.Checked = Convert.ToBoolean(fields[16]);
         this.StopValueBox.Text = fields[17];
-        this.ModeRadioD.Checked = Convert.ToBoolean(fields[18]);
-        this.ModeRadioB.Checked = Convert.ToBoolean(fields[19]);
-        this.ModeRadioC.Checked = Convert.ToBoolean(fields[20]);
-        this.ModeRadioA.Checked = Convert.ToBoolean(fields[21]);
+        this.DayRadio.Checked = Convert.ToBoolean(fields[18]);
+        this.ImmediateOrCancelRadio.Checked = Convert.ToBoolean(fields[19]);
+        this.GoodTillCancelRadio.Checked = Convert.ToBoolean(fields[20]);
+        this.GoodTillDateRadio.Checked = Convert.ToBoolean(fields[21]);
         this.ProfileNameBox.Text = this.SavedSetupCombo.Text;
 
         this.StartButton.Text = StringTable.Get(1932576352);
@@ -1722,43 +1722,43 @@ public sealed class AlertSetupControl : UserControl, IAnalysisHost
         }
         catch
         {
-            if (!this.StopRadioD.Checked)
+            if (!this.MarketRadio.Checked)
             {
                 throw;
             }
         }
 
         // Exactly one stop radio is expected to be checked. If none is, Kind keeps its default.
-        if (this.StopRadioB.Checked)
+        if (this.LimitRadio.Checked)
         {
             order.Kind = OrdersView.OrderRequest.StopKind.Limit;
         }
-        else if (this.StopRadioD.Checked)
+        else if (this.MarketRadio.Checked)
         {
             order.Kind = OrdersView.OrderRequest.StopKind.Market;
         }
-        else if (this.StopRadioA.Checked)
+        else if (this.StopLimitRadio.Checked)
         {
             order.Kind = OrdersView.OrderRequest.StopKind.StopLimit;
         }
-        else if (this.StopRadioC.Checked)
+        else if (this.StopRadio.Checked)
         {
             order.Kind = OrdersView.OrderRequest.StopKind.Stop;
         }
 
-        if (this.ModeRadioB.Checked)
+        if (this.ImmediateOrCancelRadio.Checked)
         {
             order.TimeInForce = OrdersView.OrderRequest.OrderKind.ImmediateOrCancel;
         }
-        else if (this.ModeRadioA.Checked)
+        else if (this.GoodTillDateRadio.Checked)
         {
             order.TimeInForce = OrdersView.OrderRequest.OrderKind.GoodTillDate;
         }
-        else if (this.ModeRadioD.Checked)
+        else if (this.DayRadio.Checked)
         {
             order.TimeInForce = OrdersView.OrderRequest.OrderKind.Day;
         }
-        else if (this.ModeRadioC.Checked)
+        else if (this.GoodTillCancelRadio.Checked)
         {
             order.TimeInForce = OrdersView.OrderRequest.OrderKind.GoodTillCancel;
         }
@@ -1780,14 +1780,14 @@ public sealed class AlertSetupControl : UserControl, IAnalysisHost
     public void ResetAlerts()
     {
         analysisService.Release(this.SymbolBox.Text, this);
-        alert_data_pcr.ClearRecords();
-        alert_data_onb.ClearRecords();
-        alert_data_tn.ClearRecords();
-        alert_data_auto.ClearRecords();
-        alert_data_pcr.AlertScript = string.Empty;
-        alert_data_onb.AlertScript = string.Empty;
-        alert_data_tn.AlertScript = string.Empty;
-        alert_data_auto.AlertScript = string.Empty;
+        longAlert.ClearRecords();
+        shortAlert.ClearRecords();
+        closeLongAlert.ClearRecords();
+        closeShortAlert.ClearRecords();
+        longAlert.AlertScript = string.Empty;
+        shortAlert.AlertScript = string.Empty;
+        closeLongAlert.AlertScript = string.Empty;
+        closeShortAlert.AlertScript = string.Empty;
         PollTimer.Enabled = false;
     }
 
@@ -1889,36 +1889,36 @@ public sealed class AlertSetupControl : UserControl, IAnalysisHost
 
         // Scripts are cleared before the history is loaded, and the new scripts are assigned only
         // after all bars have been appended.
-        alert_data_pcr.AlertScript = string.Empty;
-        alert_data_onb.AlertScript = string.Empty;
-        alert_data_tn.AlertScript = string.Empty;
-        alert_data_auto.AlertScript = string.Empty;
-        alert_data_pcr.ClearRecords();
-        alert_data_onb.ClearRecords();
-        alert_data_tn.ClearRecords();
-        alert_data_auto.ClearRecords();
+        longAlert.AlertScript = string.Empty;
+        shortAlert.AlertScript = string.Empty;
+        closeLongAlert.AlertScript = string.Empty;
+        closeShortAlert.AlertScript = string.Empty;
+        longAlert.ClearRecords();
+        shortAlert.ClearRecords();
+        closeLongAlert.ClearRecords();
+        closeShortAlert.ClearRecords();
 
         foreach (BarAggregator.Bar bar in bars)
         {
             DateTime time = bar.Time;
             // The Julian date is computed once through the first alert and then reused for all
             // four alerts. Milliseconds are passed as 0.
-            double julianDate = alert_data_pcr.ToJulianDate(time.Year, time.Month, time.Day, time.Hour, time.Minute, time.Second, 0);
+            double julianDate = longAlert.ToJulianDate(time.Year, time.Month, time.Day, time.Hour, time.Minute, time.Second, 0);
             int volume = (int)Math.Round(bar.Volume);
-            alert_data_pcr.AppendHistoryRecord(julianDate, bar.Open, bar.High, bar.Low, bar.Close, volume);
-            alert_data_onb.AppendHistoryRecord(julianDate, bar.Open, bar.High, bar.Low, bar.Close, volume);
-            alert_data_tn.AppendHistoryRecord(julianDate, bar.Open, bar.High, bar.Low, bar.Close, volume);
-            alert_data_auto.AppendHistoryRecord(julianDate, bar.Open, bar.High, bar.Low, bar.Close, volume);
+            longAlert.AppendHistoryRecord(julianDate, bar.Open, bar.High, bar.Low, bar.Close, volume);
+            shortAlert.AppendHistoryRecord(julianDate, bar.Open, bar.High, bar.Low, bar.Close, volume);
+            closeLongAlert.AppendHistoryRecord(julianDate, bar.Open, bar.High, bar.Low, bar.Close, volume);
+            closeShortAlert.AppendHistoryRecord(julianDate, bar.Open, bar.High, bar.Low, bar.Close, volume);
         }
 
-        alert_data_pcr.AlertName = StringTable.Get(1932577687);
-        alert_data_pcr.AlertScript = this.FirstScriptBox.Text;
-        alert_data_onb.AlertName = StringTable.Get(1932575814);
-        alert_data_onb.AlertScript = this.SecondScriptBox.Text;
-        alert_data_tn.AlertName = StringTable.Get(1932577743);
-        alert_data_tn.AlertScript = this.ThirdScriptBox.Text;
-        alert_data_auto.AlertName = StringTable.Get(1932577641);
-        alert_data_auto.AlertScript = this.FourthScriptBox.Text;
+        longAlert.AlertName = StringTable.Get(1932577687);
+        longAlert.AlertScript = this.FirstScriptBox.Text;
+        shortAlert.AlertName = StringTable.Get(1932575814);
+        shortAlert.AlertScript = this.SecondScriptBox.Text;
+        closeLongAlert.AlertName = StringTable.Get(1932577743);
+        closeLongAlert.AlertScript = this.ThirdScriptBox.Text;
+        closeShortAlert.AlertName = StringTable.Get(1932577641);
+        closeShortAlert.AlertScript = this.FourthScriptBox.Text;
         // The history's last bar is already loaded, so the first tick edits it in place.
         currBarCount = bars.Length;
         PollTimer.Enabled = true;
@@ -1942,20 +1942,20 @@ public sealed class AlertSetupControl : UserControl, IAnalysisHost
         // adds duplicate bars.
         if (recordCount != currBarCount)
         {
-            alert_data_pcr.AppendRecord(julianDate, open, high, low, close, (int)volume);
-            alert_data_onb.AppendRecord(julianDate, open, high, low, close, (int)volume);
-            alert_data_tn.AppendRecord(julianDate, open, high, low, close, (int)volume);
-            alert_data_auto.AppendRecord(julianDate, open, high, low, close, (int)volume);
+            longAlert.AppendRecord(julianDate, open, high, low, close, (int)volume);
+            shortAlert.AppendRecord(julianDate, open, high, low, close, (int)volume);
+            closeLongAlert.AppendRecord(julianDate, open, high, low, close, (int)volume);
+            closeShortAlert.AppendRecord(julianDate, open, high, low, close, (int)volume);
         }
         else
         {
             // An edit keeps the date already stored for the last record in the first alert. All
             // four alerts receive the same bars, so that date holds for each of them.
-            julianDate = alert_data_pcr.GetJDate(alert_data_pcr.RecordCount);
-            alert_data_pcr.EditRecord(julianDate, open, high, low, close, (int)volume);
-            alert_data_onb.EditRecord(julianDate, open, high, low, close, (int)volume);
-            alert_data_tn.EditRecord(julianDate, open, high, low, close, (int)volume);
-            alert_data_auto.EditRecord(julianDate, open, high, low, close, (int)volume);
+            julianDate = longAlert.GetJDate(longAlert.RecordCount);
+            longAlert.EditRecord(julianDate, open, high, low, close, (int)volume);
+            shortAlert.EditRecord(julianDate, open, high, low, close, (int)volume);
+            closeLongAlert.EditRecord(julianDate, open, high, low, close, (int)volume);
+            closeShortAlert.EditRecord(julianDate, open, high, low, close, (int)volume);
         }
         currBarCount = (int)recordCount;
     }

@@ -70,9 +70,9 @@ public class AlertTests
     {
         string name = "alerts-setup";
         object[] saved = { "ProfileNameBox", name, "SymbolBox", "EURUSD", "BarCountBox", "60", "FirstScriptBox", "CLOSE > 0\r\nOPEN < 1", "AdvancedCheck", true, "PrimaryTextBox", "EUR",
-            "CountUpDown", 3m, "StopRadioB", true, "StopValueBox", "1.5", "ModeRadioC", true, "PeriodicityCombo", 2 };
+            "CountUpDown", 3m, "LimitRadio", true, "StopValueBox", "1.5", "GoodTillCancelRadio", true, "PeriodicityCombo", 2 };
         object[] other = { "ProfileNameBox", "other", "SymbolBox", "GBPUSD", "BarCountBox", "5", "FirstScriptBox", "", "AdvancedCheck", false, "PrimaryTextBox", "",
-            "CountUpDown", 7m, "StopRadioD", true, "StopValueBox", "", "ModeRadioD", true, "PeriodicityCombo", 0 };
+            "CountUpDown", 7m, "MarketRadio", true, "StopValueBox", "", "DayRadio", true, "PeriodicityCombo", 0 };
         try
         {
             OnPage((host, p) =>
@@ -132,7 +132,7 @@ public class AlertTests
         OnPage((host, p) =>
         {
             BarAggregator bars = Field<AnalysisService>(p, "analysisService").Aggregator;
-            TradeScriptLib.Alert first = Field<TradeScriptLib.Alert>(p, "alert_data_pcr");
+            TradeScriptLib.Alert first = Field<TradeScriptLib.Alert>(p, "longAlert");
             Fill(p, "run", "CLOSE > 0");
             Set(p, "SecondScriptBox", "CLOSE >");
             Ui.Answer = DialogResult.No;
@@ -217,7 +217,7 @@ public class AlertTests
             {
                 Fill(p, name, "CLOSE > 0");
                 Set(p, "SecondScriptBox", "OPEN < 1", "ThirdScriptBox", "HIGH > 0", "FourthScriptBox", "LOW > 0", "AdvancedCheck", true,
-                    "PrimaryTextBox", "EUR", "CountUpDown", 4m, "StopRadioA", true, "StopValueBox", "2.5", "ModeRadioB", true);
+                    "PrimaryTextBox", "EUR", "CountUpDown", 4m, "StopLimitRadio", true, "StopValueBox", "2.5", "ImmediateOrCancelRadio", true);
                 Click(p, "SaveProfileButton");
                 Assert.Equal(new[] { "EURUSD", "1932575744", "1932574756", "60", "CLOSE > 0", "OPEN < 1", "HIGH > 0", "LOW > 0", "True", "", "EUR",
                     "1932576305", "4", "False", "False", "False", "True", "2.5", "False", "True", "False", "False", StartText }, Get(name).Split((char)134));
