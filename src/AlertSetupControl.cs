@@ -1199,7 +1199,7 @@ public sealed class AlertSetupControl : UserControl, IAnalysisHost
         // The IsNumeric check and the uint parse that follows both use the same message. Only the
         // parse rejects negatives and values above int.MaxValue, and only the parse failure
         // refocuses the box.
-        if (this.BarCountBox.Text == string.Empty || !DebugLogger.IsNumeric(this.BarCountBox.Text))
+        if (this.BarCountBox.Text == string.Empty || !Microsoft.VisualBasic.Information.IsNumeric(this.BarCountBox.Text))
         {
             MessageBox.Show(StringTable.Get(1932574791), caption, MessageBoxButtons.OK, MessageBoxIcon.Hand);
             return false;
@@ -1273,7 +1273,7 @@ public sealed class AlertSetupControl : UserControl, IAnalysisHost
         this.DeleteProfileButton.Enabled = false;
         this.SavedSetupCombo.Enabled = false;
 
-        string separator = DebugLogger.CharFromCode(134).ToString();
+        string separator = Microsoft.VisualBasic.Strings.ChrW(134).ToString();
         // The order of this array is the on-disk layout that LoadSetup reads back by index.
         // Adding, removing or reordering an entry breaks every setup that is already stored.
         object[] values =
@@ -1435,7 +1435,7 @@ public sealed class AlertSetupControl : UserControl, IAnalysisHost
         // Fields are read by position, so this split must use the same separator code (134) that
         // SaveSetupWithPrompt writes. Any typed text that contains that character shifts every
         // later index.
-        string[] fields = data.Split(DebugLogger.CharFromCode(134));
+        string[] fields = data.Split(Microsoft.VisualBasic.Strings.ChrW(134));
         // A full save writes 23 fields (indices 0 to 22). Any shorter record is ignored, and the
         // controls are re-enabled so the panel does not stay locked.
         if (fields.Length < 23)

@@ -393,7 +393,7 @@ public sealed partial class OrdersView : UserControl, IOrdersView
         {
         }
 
-        return DebugLogger.IsNumeric(value) ? Convert.ToDouble(value) : 0d;
+        return Microsoft.VisualBasic.Information.IsNumeric(value) ? Convert.ToDouble(value) : 0d;
     }
 
     private void RefreshTimer_Tick(object sender, EventArgs e)
