@@ -906,13 +906,13 @@ public sealed class AlertSetupControl : UserControl, IAnalysisHost
         modified = false;                                 // Reset the modified flag
     }
 
-    private void EnableControls(bool e)
+    private void EnableControls(bool enable)
     {
-        ProfileGroup.Enabled = e;
-        InputGroup.Enabled = e;
-        ScriptTabs.Enabled = e;
-        LowerPanel.Enabled = e;
-        AdvancedCheck.Enabled = e;
+        ProfileGroup.Enabled = enable;
+        InputGroup.Enabled = enable;
+        ScriptTabs.Enabled = enable;
+        LowerPanel.Enabled = enable;
+        AdvancedCheck.Enabled = enable;
     }
 
     private void StartButton_Click(object sender, EventArgs e)
